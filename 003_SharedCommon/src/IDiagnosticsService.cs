@@ -1,0 +1,7 @@
+using Shared.Common.Diagnostics.PerfTrace;
+
+namespace Shared.Interfaces;
+
+public interface IDiagnosticsService {
+	Task LogPerfTraceAsync(PerfTraceResult perfTraceResult);
+}

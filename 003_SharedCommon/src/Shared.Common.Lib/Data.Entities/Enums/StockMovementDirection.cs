@@ -1,0 +1,7 @@
+namespace Data.Entities.Enums;
+
+public enum StockMovementDirection
+{
+    In,
+    Out
+}

@@ -1,0 +1,14 @@
+namespace Data.Entities.Enums;
+
+public enum StockMovementType
+{
+    Receipt,
+	Issue,
+	Transfer,
+	Adjustment,
+	UsePackaging,
+	ReturnPackaging,
+	Scrap,
+	QualityHold,
+	QualityRelease
+};

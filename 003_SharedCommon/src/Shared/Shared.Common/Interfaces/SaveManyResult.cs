@@ -1,0 +1,4 @@
+namespace Shared.Interfaces
+{
+    public sealed record SaveManyResult(int CreatedCount, int UpdatedCount);
+}

@@ -1,0 +1,9 @@
+namespace Shared.Common.Dtos.Print
+{
+    public class CarrierPrintDto
+    {
+        public required string Code { get; set; }
+        public required string Name { get; set; }
+        public required string VatNumber { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Common.Dtos.Print
+{
+    public class DriverPrintDto
+    {
+        public required string Name { get; set; }
+    }
+}
