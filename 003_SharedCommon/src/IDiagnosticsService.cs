@@ -1,4 +1,4 @@
-using Shared.Common.Diagnostics.PerfTrace;
+using static Shared.Common.Diagnostics.PerfTrace;
 
 namespace Shared.Interfaces;
 

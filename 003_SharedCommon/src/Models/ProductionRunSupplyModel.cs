@@ -1,8 +1,8 @@
 using Shared.Common.Entities;
 using Shared.Common.Enums;
-using Shared.Common.MessageHubService.Messages.Audit;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using Shared.Common.ValueObjects;
 
 namespace Shared.Common.Models
 {

@@ -1,5 +1,5 @@
 using NuGet.Versioning;
-using Shared.Common.Diagnostics.PerfTrace;
+using static Shared.Common.Diagnostics.PerfTrace;
 using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Common.Models;

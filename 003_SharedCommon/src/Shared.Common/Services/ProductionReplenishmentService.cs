@@ -89,7 +89,7 @@ public class ProductionReplenishmentService
                     EggGradeId = EggGrade.AId,
                     EggProductionSystemIds = [productionRunSupply.EggProductionSystemId!.Value],
                 };
-                var products = await _productService.GetAllAsync(filter, "ProductType");
+                var products = await _productService.GetAllAsync(filter, ["ProductType"]);
 
                 if (products.Count != 1)
                 {

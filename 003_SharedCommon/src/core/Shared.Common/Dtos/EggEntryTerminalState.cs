@@ -1,4 +1,5 @@
 using Shared.Common.Models;
+using Shared.Common.Entities;
 
 namespace Shared.Common.Dtos
 {

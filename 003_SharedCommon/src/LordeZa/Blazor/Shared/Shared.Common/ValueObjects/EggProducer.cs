@@ -6,7 +6,7 @@ namespace Shared.Common.ValueObjects
     public class EggProducer()
     {
         public required string Code { get; init; }
-        public string SupplierName => EggProducerTypeCode == EggProducerTypeCode.SelfProduced
+        public string SupplierName => EggProducerTypeCode == EggProducerTypeCode.Internal
             ? Location?.Name ?? string.Empty
             : Supplier?.Name ?? string.Empty;
         public string Description => SupplierName + ", " + Code;

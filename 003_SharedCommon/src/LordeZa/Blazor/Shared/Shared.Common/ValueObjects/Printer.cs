@@ -1,4 +1,5 @@
 using System;
+using Shared.Common.Models;
 
 namespace Shared.Common.ValueObjects
 {

@@ -1,0 +1,6 @@
+namespace Shared.Common.ValueObjects
+{
+    public class ProductQuantity
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Shared.Common.Entities;
+
+namespace Shared.Common.Models;
+
+public class ProductPackagingModel : BaseEntityModel<ProductPackaging, ProductPackagingModel>, IFactory<ProductPackaging, ProductPackagingModel>
+{
+    public ProductPackagingModel() : this(new ProductPackaging()) { }
+
+    public ProductPackagingModel(ProductPackaging productPackaging) : base(productPackaging) { }
+
+    public static ProductPackagingModel New(ProductPackaging e) => new(e);
+
+    public Guid? Id => _entity.Id;
+}

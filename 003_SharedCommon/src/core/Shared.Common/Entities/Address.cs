@@ -1,0 +1,8 @@
+using Shared.Common.Generics;
+
+namespace Shared.Common.Entities
+{
+    public class Address : BaseDbEntity
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Shared.Common.Generics;
+
+namespace Shared.Common.Entities
+{
+    public class Customer : BaseDbEntity
+    {
+        public string Code { get; set; } = string.Empty;
+        public string Name { get; set; } = string.Empty;
+        public string VatNumber { get; set; } = string.Empty;
+
+        public List<CustomerAddress> CustomerAddresses { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Shared.Common.Generics;
+
+namespace Shared.Common.Entities
+{
+    public class EggProductionSystem : BaseDbEntity
+    {
+        public int Code { get; set; }
+    }
+}

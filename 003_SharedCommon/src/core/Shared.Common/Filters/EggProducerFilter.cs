@@ -1,0 +1,11 @@
+using Shared.Common.Enums;
+
+namespace Shared.Common.Filters
+{
+    public class EggProducerFilter
+    {
+        public EggProducerTypeCode? EggProducerTypeCode { get; set; }
+        public Guid? EggProductionSystemId { get; set; }
+        public List<Guid>? LocationIds { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Shared.Common.Filters
+{
+    public class ProductionBatchFilter
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Shared.Common.Generics
+{
+    public abstract class BaseEntity
+    {
+    }
+}
