@@ -2,7 +2,6 @@ using Shared.Common.Entities;
 using Shared.Common.Enums;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using Shared.Common.ValueObjects;
 
 namespace Shared.Common.Models
 {

@@ -2,7 +2,6 @@ using Shared.Common.Filters;
 using Shared.Common.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Shared.Common.ValueObjects;
 
 namespace Shared.Interfaces;
 public interface IEggProducerService {

@@ -3,7 +3,6 @@ using Shared.Common.Models;
 using System.Collections.Generic;
 using System;
 using System.Threading.Tasks;
-using Shared.Common.ValueObjects;
 
 namespace Shared.Interfaces;
 public interface IPackagingMaterialService {

@@ -1,7 +1,8 @@
 using Shared.Common.Entities;
 using Shared.Common.Enums;
+using Shared.Common.ValueObjects;
 
-namespace Shared.Common.ValueObjects
+namespace Shared.Common.Models
 {
     public class EggProducer()
     {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Shared.Common.ValueObjects
+namespace Shared.Common.Models
 {
     public class InfeedType
     {

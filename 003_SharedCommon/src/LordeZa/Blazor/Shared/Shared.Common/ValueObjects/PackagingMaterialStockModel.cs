@@ -1,6 +1,6 @@
 using Shared.Common.Entities;
 
-namespace Shared.Common.ValueObjects
+namespace Shared.Common.Models
 {
     public class PackagingMaterialStockModel
     {

@@ -1,7 +1,7 @@
 using Data.Entities.Enums;
 using Shared.Common.Entities;
 
-namespace Shared.Common.ValueObjects
+namespace Shared.Common.Models
 {
     public class RawStockLevel
     {

@@ -1,0 +1,7 @@
+namespace Shared.Client.Enums;
+
+public enum ApplicationMode
+{
+    Terminal,
+    Masterdata,
+}
