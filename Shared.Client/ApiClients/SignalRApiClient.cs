@@ -32,6 +32,9 @@ public class SignalRApiClient : IApiClient, IAsyncDisposable
 
     public IApiHub Hub { get; }
 
+    public IAsyncEnumerable<T> StreamAsync<T>(string methodName, CancellationToken cancellationToken, params object?[] args) =>
+        _connection.StreamAsyncCore<T>(methodName, args, cancellationToken);
+
     /// <summary>Connects, trying again every <paramref name="retryDelay"/> until connected or cancelled.</summary>
     public async Task ConnectAsync(TimeSpan retryDelay, CancellationToken cancellationToken)
     {

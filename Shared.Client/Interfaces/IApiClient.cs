@@ -10,4 +10,7 @@ public interface IApiClient
     bool IsConnected { get; }
 
     IApiHub Hub { get; }
+
+    /// <summary>Streams the items of the hub method <paramref name="methodName"/>.</summary>
+    IAsyncEnumerable<T> StreamAsync<T>(string methodName, CancellationToken cancellationToken, params object?[] args);
 }
