@@ -21,13 +21,20 @@ public abstract class BaseEntityModel<TEntity> : ObservableObject, IDisposable
 
     public TEntity GetEntity() => _entity;
 
+    private bool _isChanged;
+
     /// <summary>True once a property has changed; the caller resets it.</summary>
-    public bool IsChanged { get; set; }
+    public bool IsChanged
+    {
+        get => _isChanged;
+        set => SetProperty(ref _isChanged, value);
+    }
 
     protected override void OnPropertyChanged(PropertyChangedEventArgs e)
     {
-        IsChanged = true;
         base.OnPropertyChanged(e);
+        if (e.PropertyName != nameof(IsChanged))
+            IsChanged = true;
     }
 
     /// <summary>Sets the entity's value and, where it changed, runs <paramref name="onChanged"/>.</summary>
