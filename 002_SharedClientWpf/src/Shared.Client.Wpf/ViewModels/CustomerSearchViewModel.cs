@@ -57,7 +57,7 @@ public partial class CustomerSearchViewModel : ObservableObject {
         ShowHasPendingOrdersFilter = showHasPendingOrdersFilter;
         HasPendingOrders = ShowHasPendingOrdersFilter;
 
-        _entityEventStore.RegisterHandler<EntityChangedEvent<Customer>>(_ =>
+        _entityEventStore.RegisterHandler<EntityChangedEvent<Customer>>(evt =>
             System.Windows.Application.Current.Dispatcher.BeginInvoke(() => { _ = LoadDataAsync(); })
         );
 

@@ -14,14 +14,12 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Shared.Client.Interfaces;
 using Shared.Client.Managers;
-using Shared.Client.TerminalDialogs;
 using Shared.Client.Wpf.TerminalDialogs;
 using Shared.Client.Services;
 using Shared.Common.Enums;
 using Shared.Common.Entities;
 using Shared.Common.Filters;
 using Shared.Common.Models;
-using Shared.Common.Reports;
 using Shared.Common.ValueObjects;
 using Shared.Common.Validators;
 using Shared.DI.Infrastructure;
@@ -33,7 +31,6 @@ using Shared.Wpf.Interfaces;
 using Shared.Ui.Enums;
 using Shared.Ui.Interfaces;
 using Shared.Common;
-using Shared.Wpf.Models;
 
 
 
@@ -89,6 +86,8 @@ namespace Shared.Client.Wpf.ViewModels
                     return "Criar " + _exDocumentType?.Description;
             }
         }
+
+        public bool IsEditMode => DocumentModel.Id.HasValue;
 
         public bool IsConfirmButtonVisible
         {
@@ -504,6 +503,7 @@ namespace Shared.Client.Wpf.ViewModels
                     ?.CustomerAddresses
                     ?.FirstOrDefault();
             }
+            SaveCommand.NotifyCanExecuteChanged();
         }
 
         // Events
@@ -632,7 +632,7 @@ namespace Shared.Client.Wpf.ViewModels
 
             if (originDocumentId != null)
             {
-                if(lineType == DocumentLineType.Bom)
+                if(lineType == DocumentLineType.FinishedProduct)
                 {
                     // when we an remove a line bom, it means we are changing the bom recipe
                     foreach (var l in DocumentModel.DocumentLines.Where(l => l.OriginDocumentId == originDocumentId).ToList())
@@ -650,12 +650,12 @@ namespace Shared.Client.Wpf.ViewModels
                 {
                     // when we are removing a component line, we check if there are any other component lines left
                     // if there are not, we remove the entire origin document
-                    var bomLines = DocumentModel.DocumentLines.FirstOrDefault(l => l.OriginDocumentId == originDocumentId && l.DocumentLineType == DocumentLineType.Bom);
+                    var bomLines = DocumentModel.DocumentLines.FirstOrDefault(l => l.OriginDocumentId == originDocumentId && l.DocumentLineType == DocumentLineType.FinishedProduct);
                     if(bomLines != null)
                     {
                         var componentLinesLeft = DocumentModel.DocumentLines.Any(l =>
                             l.OriginDocumentId == originDocumentId
-                            && l.DocumentLineType != DocumentLineType.Bom);
+                            && l.DocumentLineType != DocumentLineType.FinishedProduct);
 
                         if (!componentLinesLeft)
                         {
@@ -767,7 +767,7 @@ namespace Shared.Client.Wpf.ViewModels
 
             entity.DocumentLines = entity.DocumentLines
                 .Where(dl => 
-                    dl.DocumentLineType == DocumentLineType.Bom || 
+                    dl.DocumentLineType == DocumentLineType.FinishedProduct || 
                     dl.DocumentLineType == DocumentLineType.Component || 
                     dl.Product != null
                 )
@@ -901,6 +901,11 @@ namespace Shared.Client.Wpf.ViewModels
         private void Duplicate()
         {
             DuplicateDocument();
+        }
+
+        private bool CanDuplicate()
+        {
+            return DocumentModel.Id.HasValue;
         }
 
         [RelayCommand(CanExecute = nameof(CanDelete))]

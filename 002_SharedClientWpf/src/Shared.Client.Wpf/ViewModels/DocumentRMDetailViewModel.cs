@@ -12,7 +12,6 @@ using Shared.Common.Filters;
 using Shared.Common.Models;
 using Shared.Common.Validators;
 using Shared.DI.Infrastructure;
-using Shared.DI.Interfaces;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
 using Shared.Ui.Enums;
@@ -113,6 +112,8 @@ namespace Shared.Client.Wpf.ViewModels
         private ObservableCollection<Document> SourceDocuments = new ObservableCollection<Document>();
         [ObservableProperty]
         private bool isClosed = false;
+
+        public bool IsEditMode => DocumentModel.Id.HasValue;
 
         public bool IsConfirmButtonVisible => DocumentModel.DocumentStatus?.Code == "open" || DocumentModel.DocumentStatus?.Code == "draft";
         public bool IsCancelDocumentButtonVisible => DocumentModel.Id.HasValue && (DocumentModel.DocumentStatus?.Code == "open" || DocumentModel.DocumentStatus?.Code == "draft");
@@ -406,6 +407,7 @@ namespace Shared.Client.Wpf.ViewModels
                 // Update Customer Address           
                 DocumentModel.DeliveryCustomerAddress = DocumentModel.Customer?.CustomerAddresses?.FirstOrDefault();
             }
+            SaveCommand.NotifyCanExecuteChanged();
         }
 
         // Commands
@@ -558,7 +560,7 @@ namespace Shared.Client.Wpf.ViewModels
 
             if (originDocumentId.HasValue)
             {
-                if (documentLineType == DocumentLineType.Text)
+                if (documentLineType == DocumentLineType.Note)
                 {
                     foreach (var l in DocumentModel.DocumentLines.Where(l => l.OriginDocumentId == originDocumentId).ToList())
                     {
@@ -575,9 +577,9 @@ namespace Shared.Client.Wpf.ViewModels
                 }
                 else
                 {
-                    var l = DocumentModel.DocumentLines.FirstOrDefault(l => l.OriginDocumentId == originDocumentId && l.DocumentLineType == DocumentLineType.Text);
+                    var l = DocumentModel.DocumentLines.FirstOrDefault(l => l.OriginDocumentId == originDocumentId && l.DocumentLineType == DocumentLineType.Note);
 
-                    if (l != null && !DocumentModel.DocumentLines.Any(dl => dl.OriginDocumentId == originDocumentId && dl.DocumentLineType != DocumentLineType.Text))
+                    if (l != null && !DocumentModel.DocumentLines.Any(dl => dl.OriginDocumentId == originDocumentId && dl.DocumentLineType != DocumentLineType.Note))
                     {
                         foreach (var m in DocumentModel.DocumentLines.Where(l => l.OriginDocumentId == originDocumentId).ToList())
                         {
@@ -673,7 +675,7 @@ namespace Shared.Client.Wpf.ViewModels
             Document document = DocumentModel.GetEntity().GetClone();
 
             // handling detached entities
-            document.DocumentLines = document.DocumentLines.Where(dl => dl.DocumentLineType == DocumentLineType.Header || dl.DocumentLineType == DocumentLineType.Text || dl.Product != null).ToList();
+            document.DocumentLines = document.DocumentLines.Where(dl => dl.DocumentLineType == DocumentLineType.Section || dl.DocumentLineType == DocumentLineType.Note || dl.Product != null).ToList();
 
             if (newDocumentStatus != null)
             {
@@ -818,6 +820,11 @@ namespace Shared.Client.Wpf.ViewModels
         private void Duplicate()
         {
             DuplicateDocument();
+        }
+
+        private bool CanDuplicate()
+        {
+            return DocumentModel.Id.HasValue;
         }
 
 

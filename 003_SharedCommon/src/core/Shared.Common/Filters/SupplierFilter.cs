@@ -6,5 +6,6 @@ namespace Shared.Common.Filters
         public List<Guid>? ProductTypeIds { get; set; }
         public bool? SuppliesEggs { get; set; }
         public bool? HasLayingHouses { get; set; }
+        public bool? HasPendingOrders { get; set; }
     }
 }

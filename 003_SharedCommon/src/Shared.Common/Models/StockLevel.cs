@@ -1,6 +1,7 @@
+using Shared.Common.Entities;
 using Shared.Common.Generics;
 
-namespace Shared.Common.Entities
+namespace Shared.Common.Models
 {
     public class StockLevel : BaseDbEntity
     {

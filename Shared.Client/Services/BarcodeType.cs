@@ -1,0 +1,8 @@
+namespace Shared.Client.Services;
+
+public enum BarcodeType
+{
+    Unknown,
+    Product,
+    HandlingUnit
+}
