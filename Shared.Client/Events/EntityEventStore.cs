@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging;
+using Shared.Common.Disposables;
 using Shared.Events.Interfaces;
 using System.Collections.Concurrent;
 
@@ -14,16 +15,25 @@ public class EntityEventStore : IEntityEventStore
         _logger = logger;
     }
 
-    public void RegisterHandler<TEvent>(Action<TEvent> handler) =>
+    public IDisposable RegisterHandler<TEvent>(Action<TEvent> handler) =>
         RegisterHandler<TEvent>(e => { handler(e); return Task.CompletedTask; });
 
-    public void RegisterHandler<TEvent>(Func<TEvent, Task> handler)
+    public IDisposable RegisterHandler<TEvent>(Func<TEvent, Task> handler)
     {
         var handlers = _handlers.GetOrAdd(typeof(TEvent), _ => []);
+        Func<object, Task> registered = e => handler((TEvent)e);
         lock (handlers)
         {
-            handlers.Add(e => handler((TEvent)e));
+            handlers.Add(registered);
         }
+
+        return new DisposableAction(() =>
+        {
+            lock (handlers)
+            {
+                handlers.Remove(registered);
+            }
+        });
     }
 
     /// <summary>Runs every handler of the event's type in turn; a failing handler is logged and does not stop the others.</summary>

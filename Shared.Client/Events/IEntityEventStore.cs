@@ -5,9 +5,10 @@ namespace Shared.Events.Interfaces;
 /// </summary>
 public interface IEntityEventStore
 {
-    void RegisterHandler<TEvent>(Action<TEvent> handler);
+    /// <summary>Registers a handler of the events of a type; disposing the result unregisters it.</summary>
+    IDisposable RegisterHandler<TEvent>(Action<TEvent> handler);
 
-    void RegisterHandler<TEvent>(Func<TEvent, Task> handler);
+    IDisposable RegisterHandler<TEvent>(Func<TEvent, Task> handler);
 
     Task Raise<TEvent>(TEvent @event);
 }

@@ -7,8 +7,8 @@ namespace Shared.Client.Hubs;
 
 /// <summary>
 /// The API server's calls to this client: each entity event is raised on the <see cref="IEntityEventStore"/> as an
-/// <see cref="EntityChangedEvent{TEntity}"/> and an <see cref="EntitiesChangedEvent{TEntity}"/> (an update also as an
-/// <see cref="EntityUpdatedEvent{TEntity}"/>), a count of changes as an <see cref="EntitiesChangedEvent{TEntity}"/>. The print requests answer false unless a client overrides them.
+/// <see cref="EntityChangedEvent{TEntity}"/> and an <see cref="EntitiesChangedEvent{TEntity}"/> (a creation also as an
+/// <see cref="EntityCreatedEvent{TEntity}"/>, an update also as an <see cref="EntityUpdatedEvent{TEntity}"/>), a count of changes as an <see cref="EntitiesChangedEvent{TEntity}"/>. The print requests answer false unless a client overrides them.
 /// </summary>
 public abstract class BaseApiHubClient : IApiHubClientAutoGen
 {
@@ -25,6 +25,7 @@ public abstract class BaseApiHubClient : IApiHubClientAutoGen
     protected async Task EntityCreated<TEntity>(TEntity entity)
     {
         await EntityChanged(entity);
+        await _entityEventStore.Raise(new EntityCreatedEvent<TEntity>(entity));
         await EntitiesChanged<TEntity>(1, 0, 0);
     }
 

@@ -96,7 +96,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
         }
         else
         {
-            InfeedTypes = inf.Where(x => x.Code == InfeedTypeCode.InfeedType).ToList();
+            InfeedTypes = inf.Where(x => x.Code == InfeedTypeCode.Loader).ToList();
         }
 
 
@@ -143,7 +143,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
         if (e.PropertyName == nameof(ProductionRunSupplyModel.InfeedType))
         {
 
-            if (ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.AcciDirect)
+            if (ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.Accumulator)
             {
                 ProductionRunSupplyModel.EggProducer = null;
                 ProductionRunSupplyModel.LayDate = DateTime.Today;
@@ -167,7 +167,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
     private async Task EggProducerSearch()
     {
         if (
-            ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.InfeedType
+            ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.Loader
             )
         {
             EggProducerSearchDialog selectionDialog = new(_eggProductionSystem?.Id, null, null);
@@ -178,7 +178,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
                 ProductionRunSupplyModel.EggProducer = selectionDialog.Result;
             }
         }
-        else if (ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.AcciDirect)
+        else if (ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.Accumulator)
         {
             IEnumerable<EggGraderLayingHouse> lh = (_eggGrader.LayingHouses ?? [])
                 .Where(x => x.LocationId.HasValue);
@@ -218,7 +218,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
             return;
         }
 
-        if (ProductionRunSupplyModel.InfeedType.Code == InfeedTypeCode.AcciDirect)
+        if (ProductionRunSupplyModel.InfeedType.Code == InfeedTypeCode.Accumulator)
         {
             return;
         }
@@ -280,7 +280,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
               MessageDialogButton.OK, MessageDialogIcon.Warn);
             return false;
         }
-        else if (ProductionRunSupplyModel.InfeedType.Code == InfeedTypeCode.AcciDirect && ProductionRunSupplyModel.EggProducer == null)
+        else if (ProductionRunSupplyModel.InfeedType.Code == InfeedTypeCode.Accumulator && ProductionRunSupplyModel.EggProducer == null)
         {
             _messageDialogService.Show("Proveniencia inválida ou vazia", "Erro Validação",
               MessageDialogButton.OK, MessageDialogIcon.Warn);

@@ -1269,7 +1269,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
             var infeedTypes = InfeedType.List();
             if (!ProductionRunModel.EggGrader.HasAccumulator)
             {
-                infeedTypes = [.. infeedTypes.Where(x => x.Code == InfeedTypeCode.Egg)];
+                infeedTypes = [.. infeedTypes.Where(x => x.Code == InfeedTypeCode.Loader)];
             }
 
             _uiThreadHelper.RunOnUIThread(() =>
@@ -1750,7 +1750,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
                     productionRunSupplyModel.IsNext = false;
                 }
 
-                _ = ProductionRunModel.GetEntity().ProductionBatches.First(x => x.Id == nextProductionBatch.Id);
+                ProductionRunModel.GetEntity().ProductionBatches.First(x => x.Id == nextProductionBatch.Id);
                 // Update the UI view after modifying the collection
                 ProductionRunSuppliesView?.Refresh();
 
@@ -2227,7 +2227,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
             return false;
         }
 
-        var product = await _productService.FindByIdAsync(replenishment.Product.Id!.Value, nameof(Product.ProductType));
+        var product = await _productService.FindByIdAsync(replenishment.Product.Id!.Value, [nameof(Product.ProductType)]);
         if (product == null)
         {
             _toastManager.ShowError("Product null", "Erro", "WindowArea");

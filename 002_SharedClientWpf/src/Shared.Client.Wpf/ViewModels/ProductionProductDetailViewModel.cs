@@ -159,7 +159,7 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
 
             if (_supplyChannels.Count > 1) {
                 SupplyChannel? supplyChannel = _supplyChannels.FirstOrDefault(x =>
-                    x.ProductionRunSupply.EggProductionSystem.Id == ProductionRunProductModel.Product.Id);
+                    x.ProductionRunSupply.EggProductionSystem.Id == ProductionRunProductModel.Product.EggProductionSystemId);
                 if (supplyChannel is not null)
                     ProductionRunProductModel.BestBeforeDate = supplyChannel.LayDate.AddDays(28);
             }

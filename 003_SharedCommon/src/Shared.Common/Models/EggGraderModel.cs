@@ -1,4 +1,5 @@
 using Shared.Common.Entities;
+using System.Collections.ObjectModel;
 
 namespace Shared.Common.Models;
 
@@ -6,7 +7,10 @@ public class EggGraderModel : BaseEntityModel<EggGrader, EggGraderModel>, IFacto
 {
     public EggGraderModel() : this(new EggGrader()) { }
 
-    public EggGraderModel(EggGrader eggGrader) : base(eggGrader) { }
+    public EggGraderModel(EggGrader eggGrader) : base(eggGrader)
+    {
+        SyncCollection(eggGrader.EggGraderEquipments ?? [], EggGraderEquipments);
+    }
 
     public static EggGraderModel New(EggGrader e) => new(e);
 
@@ -23,6 +27,8 @@ public class EggGraderModel : BaseEntityModel<EggGrader, EggGraderModel>, IFacto
     public Location? PackingCenterLocation => _entity.PackingCenterLocation;
 
     public Location? VirtualLocation => _entity.VirtualLocation;
+
+    public ObservableCollection<EggGraderEquipmentModel> EggGraderEquipments { get; } = [];
 
     /// <summary>Grupos de pistas que partilham as mesmas saídas (uma molhada).</summary>
     public List<LaneGroup> LaneGroups => _entity.LaneGroups ?? [];

@@ -25,5 +25,17 @@ public class ProductionRunProductBatchModel : BaseEntityModel<ProductionRunProdu
         set => SetProperty(_entity.ProductionBatchId, value, _entity, (u, n) => u.ProductionBatchId = n);
     }
 
+    public decimal Quantity
+    {
+        get => _entity.Quantity;
+        set => SetProperty(_entity.Quantity, value, _entity, (u, n) => u.Quantity = n);
+    }
+
+    public decimal ReportedQuantity
+    {
+        get => _entity.ReportedQuantity;
+        set => SetProperty(_entity.ReportedQuantity, value, _entity, (u, n) => u.ReportedQuantity = n);
+    }
+
     public ProductionBatchModel? ProductionBatch => ProductionBatchId != null ? ProductionRunProduct.ProductionRun?.ProductionBatches.FirstOrDefault(pb => pb.Id == ProductionBatchId) : null;
 }

@@ -7,7 +7,6 @@ using Data.Entities.Enums;
 using Microsoft.Extensions.Logging;
 using Shared.Client.Interfaces;
 using Shared.Client.Managers;
-using Shared.Client.Models;
 using Shared.Client.Services;
 using Shared.Client.ViewModels;
 using Shared.Common;
@@ -190,12 +189,12 @@ namespace Shared.Client.Wpf.ViewModels
             }
 
             _terminal = await _terminalService.FindByIdAsync(_sessionManager.TerminalId.Value,
-                nameof(Terminal.Series),
+                [nameof(Terminal.Series),
                 nameof(Terminal.Location),
                 nameof(Terminal.ComponentLocation),
                 nameof(Terminal.FinishedProductLocation),
                 nameof(Terminal.EggGrader),
-                $"{nameof(Terminal.EggGrader)}.{nameof(EggGrader.PackingCenterLocation)}");
+                $"{nameof(Terminal.EggGrader)}.{nameof(EggGrader.PackingCenterLocation)}"]);
 
             if (_terminal == null)
             {
@@ -605,7 +604,7 @@ namespace Shared.Client.Wpf.ViewModels
                 return false;
             }
 
-            Product? product = await _productService.FindByIdAsync(replenishment.Product!.Id!.Value, nameof(Product.ProductType));
+            Product? product = await _productService.FindByIdAsync(replenishment.Product!.Id!.Value, [nameof(Product.ProductType)]);
 
             if (product is null)
             {

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Shared.Client.Wpf.TerminalDialogs;
 using Shared.Common.Entities;
-using Shared.Common.Enums.Views;
 using Shared.Common.Models;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;

@@ -36,7 +36,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly IUIThreadHelper _uiThreadHelper;
         private readonly IUOMService _uomService;
         private readonly IEntityEventStore _entityEventStore;
-        private readonly Managers.SessionManager _sessionManager;
+        private readonly Client.Managers.SessionManager _sessionManager;
 
         private Terminal _terminal;
         private Location _terminalBuilding;
@@ -82,7 +82,7 @@ namespace Shared.Client.Wpf.ViewModels
             IMessageDialogService messageDialogService,
             IProductService productService,
             ISeriesService seriesService,
-            Managers.SessionManager sessionManager,
+            Client.Managers.SessionManager sessionManager,
             ICustomerService supplierService,
             ITerminalService terminalService,
             IUOMService uomService,
@@ -182,7 +182,7 @@ namespace Shared.Client.Wpf.ViewModels
                 DocumentStatusIds = new List<Guid> { DocumentStatus.OpenId },
             };
             var documents = await _documentService.GetAllAsync(filter,
-                        Util.DocumentUtil.DocumentEXIncludes, tracking: false);
+                        Util.DocumentUtil.DocumentEXIncludes);
             documents = documents.OrderByDescending(d => d.Number).ToList();
             var documentLeases = await _documentLeaseStore.GetActiveAsync();
             this._uiThreadHelper.RunOnUIThread(() =>
@@ -228,7 +228,7 @@ namespace Shared.Client.Wpf.ViewModels
                 // Fetch the origin document with all lines/artigo/uom includes
                 var originDocument = await _documentService.FindByIdAsync(
                     dlg.Result.Id!.Value, Util.DocumentUtil.DocumentEXIncludes);
-                var documentSaida = await _documentTypeService.GetAllAsync(tracking: false);
+                var documentSaida = await _documentTypeService.GetAllAsync();
                 var saidaDocType = documentSaida.First(d => d.Code == "RM");
                 var document = new Document
                 {

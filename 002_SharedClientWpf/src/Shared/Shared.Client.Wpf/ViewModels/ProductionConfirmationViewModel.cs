@@ -180,12 +180,12 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
 
         _terminal = await _terminalService.FindByIdAsync(
               _sessionManager.TerminalId.Value,
-              "Series",
+              ["Series",
               "Location",
               "ComponentLocation",
               "FinishedProductLocation",
               "EggGrader",
-              "EggGrader.PackingCenterLocation"
+              "EggGrader.PackingCenterLocation"]
           );
 
         if (_terminal == null)

@@ -10,5 +10,7 @@ public enum StockMovementType
 	ReturnPackaging,
 	Scrap,
 	QualityHold,
-	QualityRelease
+	QualityRelease,
+	Transport,
+	ProductionConsumption
 };

@@ -11,5 +11,7 @@ public enum StockStatus
     //inside the current StockLocation the following status is used:
     //quantity in Available + quantity in UsedinPackaging
     //= Tot of Quantity available as of that moment
-    UsedInPackaging
+    UsedInPackaging,
+    Product,
+    PackagingMaterial
 }

@@ -8,5 +8,7 @@ public enum EggProducerTypeCode
     /// <summary>Internal egg producer.</summary>
     Internal,
     /// <summary>External egg producer.</summary>
-    External
+    External,
+    /// <summary>Laying house that feeds the egg grader's accumulator directly.</summary>
+    AccumulatorDirect
 }

@@ -5,5 +5,6 @@ namespace Shared.Common.Entities
     public class EggProductionSystem : BaseDbEntity
     {
         public int Code { get; set; }
+        public string Name { get; set; } = string.Empty;
     }
 }

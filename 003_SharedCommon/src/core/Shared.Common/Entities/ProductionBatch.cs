@@ -16,6 +16,7 @@ namespace Shared.Common.Entities
         public DateTime? BestBeforeDate { get; set; }
         public bool FinishedGoodsConfirmed { get; set; }
         public bool ByproductsConfirmed { get; set; }
+        public bool IsAwaitingConfirmation { get; set; }
         public Guid? PackingCenterLocationId { get; set; }
         public Guid? EggProductionSystemId { get; set; }
 

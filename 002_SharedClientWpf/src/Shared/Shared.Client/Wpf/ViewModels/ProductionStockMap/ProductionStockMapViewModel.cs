@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using Shared.Client.ApiClients;
-using Shared.Client.Wpf.Services;
 using Shared.Client.Wpf.TerminalDialogs;
 using Shared.Common.Entities;
 using Shared.Common.Enums;
@@ -324,7 +323,7 @@ namespace Shared.Client.Wpf.ViewModels
         private void EggProducerSearch()
         {
             EggProducerSearchDialog dialog = new(
-                SelectedEggProductionSystem?.Id);
+                SelectedEggProductionSystem?.Id, null);
 
             if (dialog.ShowDialog() == false || dialog.Result == null)
             {

@@ -1,0 +1,16 @@
+using Shared.Client.Interfaces;
+using Shared.Client.ViewModels;
+using Shared.Wpf.Components;
+
+namespace Shared.Client.Wpf.TerminalDialogs;
+
+public partial class ReprintDocumentDialog : TerminalDialog, IReprintDocumentDialog
+{
+    public ReprintDocumentDialog(ReprintDocumentViewModel viewModel)
+    {
+        InitializeComponent();
+
+        DataContext = viewModel;
+        viewModel.RequestClose += hasResult => DialogResult = hasResult;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Common.Exceptions;
+
+public class ProductionRunNotFoundException : Exception
+{
+    public ProductionRunNotFoundException()
+        : base("Produção não encontrada.")
+    {
+    }
+}
