@@ -1,80 +1,37 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Shared.Client.Services;
 using Shared.Common.Entities;
-using Shared.Common.Filters;
-using Shared.DI.Infrastructure;
-using Shared.Interfaces;
-using Shared.Ui.Enums;
-using Shared.Ui.Interfaces;
 using System.Collections.ObjectModel;
 
 namespace Shared.Client.ViewModels;
 
-public partial class ReprintLabelsViewModel : ObservableObject
+public partial class ReprintLabelsViewModel : ReprintViewModelBase
 {
-    private readonly IDocumentService _documentService;
-    private readonly DocumentPrintingService _documentPrintingService;
-    private readonly IMessageDialogService _messageDialogService;
-    private readonly IUIThreadHelper _uiThreadHelper;
-    private readonly DocumentType _documentType;
-    private readonly string _printer;
-    private readonly string _report;
-
-    public event Action<bool>? RequestClose;
+    public ReprintLabelsViewModel(DocumentType documentType, string printer, string report, List<Location> locations, Location? selectedLocation)
+        : base(documentType, printer, report, locations, selectedLocation)
+    {
+    }
 
     public string Title => $"Reimprimir etiquetas {_documentType.Code}";
 
-    public ObservableCollection<Location> Locations { get; }
-    public ObservableCollection<Document> Documents { get; } = new();
     public ObservableCollection<HandlingUnit> HandlingUnits { get; } = new();
-
-    [ObservableProperty]
-    private Location? selectedLocation;
-
-    [ObservableProperty]
-    private DateTime date = DateTime.Today;
-
-    [ObservableProperty]
-    [NotifyCanExecuteChangedFor(nameof(PrintAllCommand))]
-    private Document? selectedDocument;
 
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(PrintSelectedCommand))]
     private HandlingUnit? selectedHandlingUnit;
 
-    [ObservableProperty]
-    private int numCopies = 1;
+    protected override string[] DocumentIncludes =>
+    [
+        nameof(Document.OriginLocation),
+        nameof(Document.DestinationLocation),
+        nameof(Document.DocumentLines),
+        $"{nameof(Document.DocumentLines)}.{nameof(DocumentLine.DocumentLineAllocations)}",
+        $"{nameof(Document.DocumentLines)}.{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.DestinationHandlingUnit)}",
+    ];
 
-    public ReprintLabelsViewModel(DocumentType documentType, string printer, string report, List<Location> locations, Location? selectedLocation)
+    protected override void SelectedDocumentChanged(Document? value)
     {
-        _documentService = ServiceLocator.GetRequiredService<IDocumentService>();
-        _documentPrintingService = ServiceLocator.GetRequiredService<DocumentPrintingService>();
-        _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
-        _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
-
-        _documentType = documentType;
-        _printer = printer;
-        _report = report;
-
-        Locations = new ObservableCollection<Location>(locations);
-        this.selectedLocation = selectedLocation;
-
-        _ = RefreshDocumentsAsync();
-    }
-
-    partial void OnSelectedLocationChanged(Location? value)
-    {
-        _ = RefreshDocumentsAsync();
-    }
-
-    partial void OnDateChanged(DateTime value)
-    {
-        _ = RefreshDocumentsAsync();
-    }
-
-    partial void OnSelectedDocumentChanged(Document? value)
-    {
+        PrintAllCommand.NotifyCanExecuteChanged();
         HandlingUnits.Clear();
 
         var handlingUnits = (value?.DocumentLines ?? [])
@@ -91,59 +48,10 @@ public partial class ReprintLabelsViewModel : ObservableObject
         SelectedHandlingUnit = HandlingUnits.FirstOrDefault();
     }
 
-    private async Task RefreshDocumentsAsync()
-    {
-        try
-        {
-            var documents = await _documentService.GetAllAsync(
-                new DocumentFilter
-                {
-                    DocumentTypeId = _documentType.Id,
-                    Date = Date.Date,
-                },
-                [
-                    nameof(Document.OriginLocation),
-                    nameof(Document.DestinationLocation),
-                    nameof(Document.DocumentLines),
-                    $"{nameof(Document.DocumentLines)}.{nameof(DocumentLine.DocumentLineAllocations)}",
-                    $"{nameof(Document.DocumentLines)}.{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.DestinationHandlingUnit)}",
-                ]);
-
-            var locationId = SelectedLocation?.Id;
-
-            await _uiThreadHelper.RunOnUIThreadAsync(() =>
-            {
-                var selectedDocumentId = SelectedDocument?.Id;
-                Documents.Clear();
-
-                foreach (var document in documents
-                             .Where(d => locationId is null || d.DestinationLocationId == locationId)
-                             .OrderByDescending(d => d.Number))
-                {
-                    Documents.Add(document);
-                }
-
-                SelectedDocument = selectedDocumentId is null
-                    ? Documents.FirstOrDefault()
-                    : Documents.FirstOrDefault(d => d.Id == selectedDocumentId);
-            });
-        }
-        catch (Exception ex)
-        {
-            _messageDialogService.Show(ex.Message, "Erro - ReprintLabelsViewModel.RefreshDocumentsAsync", MessageDialogButton.OK, MessageDialogIcon.Error);
-        }
-    }
-
-    [RelayCommand]
-    public async Task Refresh()
-    {
-        await RefreshDocumentsAsync();
-    }
-
     [RelayCommand(CanExecute = nameof(CanPrintAll))]
     public async Task PrintAll()
     {
-        await PrintLabels(null);
+        await PrintAsync(documentId => _documentPrintingService.PrintPalletLabels(documentId, _printer, _report, NumCopies, null));
     }
 
     public bool CanPrintAll()
@@ -154,43 +62,11 @@ public partial class ReprintLabelsViewModel : ObservableObject
     [RelayCommand(CanExecute = nameof(CanPrintSelected))]
     public async Task PrintSelected()
     {
-        await PrintLabels([SelectedHandlingUnit!.HandlingUnitIdentifier]);
+        await PrintAsync(documentId => _documentPrintingService.PrintPalletLabels(documentId, _printer, _report, NumCopies, [SelectedHandlingUnit!.HandlingUnitIdentifier]));
     }
 
     public bool CanPrintSelected()
     {
         return SelectedHandlingUnit is not null;
-    }
-
-    private async Task PrintLabels(List<string>? handlingUnitIdentifiers)
-    {
-        if (SelectedDocument is null)
-        {
-            return;
-        }
-
-        if (NumCopies < 1)
-        {
-            _messageDialogService.Show("Número de cópias inválido", "Erro validação", MessageDialogButton.OK, MessageDialogIcon.Error);
-            return;
-        }
-
-        try
-        {
-            await _documentPrintingService.PrintPalletLabels(SelectedDocument.Id!.Value, _printer, _report, NumCopies, handlingUnitIdentifiers);
-        }
-        catch (Exception ex)
-        {
-            _messageDialogService.Show(ex.Message, "Erro impressão", MessageDialogButton.OK, MessageDialogIcon.Error);
-            return;
-        }
-
-        RequestClose?.Invoke(true);
-    }
-
-    [RelayCommand]
-    public void Cancel()
-    {
-        RequestClose?.Invoke(false);
     }
 }

@@ -1,15 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Reporting.Interfaces;
-using Shared.Client.Managers;
+using Shared.Client.ViewModels;
 using Shared.Common.Entities;
 using Shared.Common.Models;
-using Shared.DI.Infrastructure;
-using Shared.Interfaces;
-using Shared.Ui.Enums;
-using Shared.Ui.Interfaces;
 using Shared.Wpf.Components;
-using System.Collections.ObjectModel;
 
 namespace Shared.Client.Wpf.TerminalDialogs;
 
@@ -20,94 +14,34 @@ namespace Shared.Client.Wpf.TerminalDialogs;
 [ObservableObject]
 public partial class PrintPackagingLabelDialog : TerminalDialog
 {
-    private readonly IMessageDialogService _messageDialogService;
-    private readonly IPrintingService _printingService;
-    private readonly IReportFileService _reportFileService;
-    private readonly ITerminalService _terminalService;
-    private readonly SessionManager _sessionManager;
-    private readonly IUIThreadHelper _uiThreadHelper;
-
     public (string Printer, ReportFile ReportFile, int NumCopies)? Result { get; private set; }
 
     public ProductionRunProductModel ProductionRunProduct { get; }
 
-    [ObservableProperty]
-    private ObservableCollection<string> printers = [];
-
-    [ObservableProperty]
-    private ObservableCollection<ReportFile> reportFiles = [];
-
-    [ObservableProperty]
-    [NotifyCanExecuteChangedFor(nameof(PrintCommand))]
-    private string? selectedPrinter;
-
-    [ObservableProperty]
-    [NotifyCanExecuteChangedFor(nameof(PrintCommand))]
-    private ReportFile? selectedReportFile;
-
-    [ObservableProperty]
-    [NotifyCanExecuteChangedFor(nameof(PrintCommand))]
-    private int numCopies = 1;
+    public PackagingLabelPrintViewModel Label { get; } = new();
 
     public PrintPackagingLabelDialog(ProductionRunProductModel productionRunProduct)
     {
         InitializeComponent();
 
-        _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
-        _printingService = ServiceLocator.GetRequiredService<IPrintingService>();
-        _reportFileService = ServiceLocator.GetRequiredService<IReportFileService>();
-        _terminalService = ServiceLocator.GetRequiredService<ITerminalService>();
-        _sessionManager = ServiceLocator.GetRequiredService<SessionManager>();
-        _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
-
         ProductionRunProduct = productionRunProduct;
+        Label.PropertyChanged += (_, _) => PrintCommand.NotifyCanExecuteChanged();
 
         DataContext = this;
 
-        _ = InitializeAsync();
-    }
-
-    private async Task InitializeAsync()
-    {
-        try
-        {
-            List<string> printers = _printingService.GetPrinters();
-            List<ReportFile> reportFiles = (await _reportFileService.GetByTypeIdAsync("packaginglabels"))
-                .Where(r => !r.IsInternal)
-                .ToList();
-            Terminal? terminal = _sessionManager.TerminalId.HasValue
-                ? await _terminalService.FindByIdAsync(_sessionManager.TerminalId.Value)
-                : null;
-
-            _uiThreadHelper.RunOnUIThread(() =>
-            {
-                Printers = new ObservableCollection<string>(printers);
-                ReportFiles = new ObservableCollection<ReportFile>(reportFiles);
-
-                if (terminal != null)
-                {
-                    SelectedPrinter = Printers.FirstOrDefault(p => p == terminal.PackagingLabelPrinter);
-                    SelectedReportFile = ReportFiles.FirstOrDefault(r => r.Id == terminal.PackagingLabelReport);
-                    NumCopies = Math.Max(1, terminal.PackagingLabelNumCopies);
-                }
-            });
-        }
-        catch (Exception ex)
-        {
-            _messageDialogService.Show($"Erro ao inicializar: {ex.Message}", "Erro", MessageDialogButton.OK, MessageDialogIcon.Error);
-        }
+        _ = Label.LoadAsync();
     }
 
     [RelayCommand(CanExecute = nameof(CanPrint))]
     private void Print()
     {
-        Result = (SelectedPrinter!, SelectedReportFile!, NumCopies);
+        Result = (Label.SelectedPrinter!, Label.SelectedReportFile!, Label.NumCopies);
         DialogResult = true;
     }
 
     private bool CanPrint()
     {
-        return !string.IsNullOrEmpty(SelectedPrinter) && SelectedReportFile != null && NumCopies > 0;
+        return Label.IsComplete;
     }
 
     [RelayCommand]
