@@ -54,6 +54,27 @@ public class DocumentModelTests
         Assert.Same(line.GetEntity(), Assert.Single(entity.DocumentLines));
     }
 
+    [Fact]
+    public void LineAndAllocationChangesAreRaisedWhenTheDocumentIsAlreadyChanged()
+    {
+        var allocation = new DocumentLineAllocation { Quantity = 4 };
+        var document = new DocumentModel(new Document { DocumentLines = [new DocumentLine { LineNumber = 1, DocumentLineAllocations = [allocation] }] }) { IsChanged = true };
+        var raised = new List<string?>();
+        document.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+        document.DocumentLines.Add(new DocumentLineModel());
+        Assert.Contains(nameof(DocumentModel.DocumentLines), raised);
+
+        raised.Clear();
+        document.DocumentLines[0].DocumentLineAllocations.Single().Quantity = 6;
+        Assert.Contains(nameof(DocumentModel.DocumentLines), raised);
+
+        raised.Clear();
+        document.DocumentLines[0].DocumentLineAllocations.Clear();
+        Assert.Contains(nameof(DocumentModel.DocumentLines), raised);
+        Assert.Empty(document.GetEntity().DocumentLines[0].DocumentLineAllocations);
+    }
+
     private static Document ValidDocument() => new()
     {
         Date = DateTime.Today,

@@ -1107,6 +1107,7 @@ namespace Shared.Client.Wpf.ViewModels
 
                 documentLine = new DocumentLineModel
                 {
+                    DocumentLineType = DocumentLineType.Item,
                     Product = selectedProductModel,
                     ProductPackaging = productPackagingModel?.GetEntity(),
                     UOM = selectedProductModel.UOM

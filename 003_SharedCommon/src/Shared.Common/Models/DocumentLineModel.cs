@@ -17,7 +17,9 @@ public class DocumentLineModel : BaseEntityModel<DocumentLine, DocumentLineModel
         _product = documentLine.Product != null ? new ProductModel(documentLine.Product) : null;
 
         documentLine.DocumentLineAllocations ??= [];
-        SyncCollection(documentLine.DocumentLineAllocations, DocumentLineAllocations);
+        SyncCollection(documentLine.DocumentLineAllocations, DocumentLineAllocations, DocumentLineAllocationModel.New,
+            (s, e) => OnPropertyChanged(nameof(DocumentLineAllocations)),
+            (s, e) => OnPropertyChanged(nameof(DocumentLineAllocations)));
     }
 
     public static DocumentLineModel New(DocumentLine e) => new(e);

@@ -18,8 +18,8 @@ public class DocumentModel : BaseEntityModel<Document, DocumentModel>, IFactory<
 
         document.DocumentLines ??= [];
         SyncCollection(document.DocumentLines, DocumentLines, DocumentLineModel.New,
-            (s, e) => IsChanged = true,
-            (s, e) => IsChanged = true);
+            (s, e) => OnPropertyChanged(nameof(DocumentLines)),
+            (s, e) => OnPropertyChanged(nameof(DocumentLines)));
     }
 
     public static DocumentModel New(Document e) => new(e);

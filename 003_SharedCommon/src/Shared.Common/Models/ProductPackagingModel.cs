@@ -11,4 +11,6 @@ public class ProductPackagingModel : BaseEntityModel<ProductPackaging, ProductPa
     public static ProductPackagingModel New(ProductPackaging e) => new(e);
 
     public Guid? Id => _entity.Id;
+
+    public string Name { get => _entity.Name; set => SetProperty(_entity.Name, value, _entity, (u, n) => u.Name = n); }
 }

@@ -4,7 +4,7 @@ namespace Shared.Util;
 
 public static class ProductionRunUtil
 {
-    /// <summary>What the production screens read of a production run: its egg grader, locations, batches, supplies and products.</summary>
+    /// <summary>What the production screens read of a production run: its egg grader, locations, batches, supplies and products, with their BOMs and packagings.</summary>
     public static string[] Includes =>
     [
         nameof(ProductionRun.EggGrader),
@@ -40,6 +40,15 @@ public static class ProductionRunUtil
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.EggProductionSystem)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductEggSizeMappings)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductEggSizeMappings)}.{nameof(ProductEggSizeMapping.EggSize)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}.{nameof(BOM.Lines)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}.{nameof(BOM.Lines)}.{nameof(BOMLine.Product)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}.{nameof(BOM.Lines)}.{nameof(BOMLine.Product)}.{nameof(Product.ProductType)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.UOM)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.ProductPackagingLines)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.ProductPackagingLines)}.{nameof(ProductPackagingLine.Product)}",
+        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.ProductPackagingLines)}.{nameof(ProductPackagingLine.Product)}.{nameof(Product.ProductType)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.BOM)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.BOM)}.{nameof(BOM.Lines)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.BOM)}.{nameof(BOM.Lines)}.{nameof(BOMLine.Product)}",
