@@ -15,6 +15,19 @@ namespace Shared.Client.Services;
 /// </summary>
 public class DocumentPrintingService
 {
+    /// <summary>What the print reads of a document: <see cref="DocumentUtil.DocumentIncludes"/> and what that list lacks.</summary>
+    private static readonly string[] PrintIncludes =
+    [
+        .. DocumentUtil.DocumentIncludes,
+        nameof(Document.Driver),
+        nameof(Document.Vehicle),
+        $"{nameof(Document.OriginLocation)}.{nameof(Location.Country)}",
+        $"{nameof(Document.DestinationLocation)}.{nameof(Location.Country)}",
+        $"{nameof(Document.DeliveryCustomerAddress)}.{nameof(CustomerAddress.Country)}",
+        $"{nameof(Document.DocumentLines)}.{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.ProductPackaging)}",
+        $"{nameof(Document.DocumentLines)}.{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.Lot)}.{nameof(Lot.TradeLot)}",
+    ];
+
     private readonly IApiClient _apiClient;
     private readonly IPrintingService _printingService;
     private readonly IDocumentService? _documentService;
@@ -86,8 +99,8 @@ public class DocumentPrintingService
     private async Task<Document> GetDocumentAsync(Guid documentId, bool localDocument)
     {
         var document = localDocument
-            ? await (_documentService ?? throw new InvalidOperationException("Sem serviço local de documentos")).FindByIdAsync(documentId, DocumentUtil.DocumentIncludes)
-            : await _apiClient.Hub.Document_FindByIdAsync(documentId, DocumentUtil.DocumentIncludes);
+            ? await (_documentService ?? throw new InvalidOperationException("Sem serviço local de documentos")).FindByIdAsync(documentId, PrintIncludes)
+            : await _apiClient.Hub.Document_FindByIdAsync(documentId, PrintIncludes);
 
         return document ?? throw new InvalidOperationException($"Documento não encontrado: {documentId}");
     }
