@@ -41,6 +41,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly BarcodeProcessor _barcodeProcessor;
         private readonly ICarrierService _carrierService;
         private readonly IDocumentService _documentService;
+        private readonly DocumentPrintingService _documentPrintingService;
         private readonly IDocumentLeaseStore _documentLeaseStore;
         private readonly IDocumentStatusService _documentStatusService;
         private readonly IDocumentTypeService _documentTypeService;
@@ -148,6 +149,7 @@ namespace Shared.Client.Wpf.ViewModels
             _barcodeProcessor = ServiceLocator.GetRequiredService<BarcodeProcessor>();
             _carrierService = ServiceLocator.GetRequiredService<ICarrierService>();
             _documentService = ServiceLocator.GetRequiredService<IDocumentService>();
+            _documentPrintingService = ServiceLocator.GetRequiredService<DocumentPrintingService>();
             _documentLeaseStore = ServiceLocator.GetRequiredService<IDocumentLeaseStore>();
             _documentStatusService = ServiceLocator.GetRequiredService<IDocumentStatusService>();
             _documentTypeService = ServiceLocator.GetRequiredService<IDocumentTypeService>();
@@ -864,10 +866,21 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         [RelayCommand(CanExecute = nameof(CanPrintDocument))]
-        private void PrintDocument()
+        private async Task PrintDocument()
         {
             var documentId = DocumentModel.Id;
             if (documentId == null) return;
+
+            try
+            {
+                // saved through this terminal's IDocumentService
+                await _documentPrintingService.PrintDocument(documentId.Value, _terminal!.DocumentPrinter, _terminal.DocumentReport, _terminal.DocumentNumCopies, true);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Erro impressão");
+                _messageDialogService.Show(ex.Message, "Erro impressão");
+            }
         }
 
         private bool CanPrintDocument()
@@ -878,10 +891,20 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         [RelayCommand(CanExecute = nameof(CanPrintPalletLabels))]
-        private void PrintPalletLabels()
+        private async Task PrintPalletLabels()
         {
             var documentId = DocumentModel.Id;
             if (documentId == null) return;
+
+            try
+            {
+                await _documentPrintingService.PrintPalletLabels(documentId.Value, _terminal!.ExpPalletLabelPrinter, _terminal.ExpPalletLabelReport, _terminal.ExpPalletLabelNumCopies);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Erro impressão");
+                _messageDialogService.Show(ex.Message, "Erro impressão");
+            }
         }
 
         private bool CanPrintPalletLabels()

@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Shared.Client.Interfaces;
 using Shared.Client.Managers;
+using Shared.Client.Services;
 using Shared.Client.Wpf.TerminalDialogs;
 using Shared.Common;
 using Shared.Common.Entities;
@@ -35,6 +36,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly SessionManager _sessionManager;
         private readonly ICarrierService _carrierService;
         private readonly IDocumentService _documentService;
+        private readonly DocumentPrintingService _documentPrintingService;
         private readonly IDocumentStatusService _documentStatusService;
         private readonly IDocumentTypeService _documentTypeService;
         private readonly IDocumentTypeDocumentStatusMappingService _documentTypeDocumentStatusMappingService;
@@ -126,6 +128,7 @@ namespace Shared.Client.Wpf.ViewModels
 
             _carrierService = ServiceLocator.GetRequiredService<ICarrierService>();
             _documentService = ServiceLocator.GetRequiredService<IDocumentService>();
+            _documentPrintingService = ServiceLocator.GetRequiredService<DocumentPrintingService>();
             _documentStatusService = ServiceLocator.GetRequiredService<IDocumentStatusService>();
             _documentTypeService = ServiceLocator.GetRequiredService<IDocumentTypeService>();
             _documentTypeDocumentStatusMappingService = ServiceLocator.GetRequiredService<IDocumentTypeDocumentStatusMappingService>();
@@ -781,8 +784,21 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         [RelayCommand(CanExecute = nameof(CanPrintDocument))]
-        private void PrintDocument()
+        private async Task PrintDocument()
         {
+            var documentId = DocumentModel.Id;
+            if (documentId == null) return;
+
+            try
+            {
+                // saved through this terminal's IDocumentService
+                await _documentPrintingService.PrintDocument(documentId.Value, _terminal!.DocumentPrinter, _terminal.DocumentReport, _terminal.DocumentNumCopies, true);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Erro impressão");
+                _messageDialogService.Show(ex.Message, "Erro impressão");
+            }
         }
 
         private bool CanPrintDocument()
@@ -796,8 +812,20 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         [RelayCommand(CanExecute = nameof(CanPrintPalletLabels))]
-        private void PrintPalletLabels()
+        private async Task PrintPalletLabels()
         {
+            var documentId = DocumentModel.Id;
+            if (documentId == null) return;
+
+            try
+            {
+                await _documentPrintingService.PrintPalletLabels(documentId.Value, _terminal!.PalletLabelPrinter, _terminal.PalletLabelReport, _terminal.PalletLabelNumCopies);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Erro impressão");
+                _messageDialogService.Show(ex.Message, "Erro impressão");
+            }
         }
 
         private bool CanPrintPalletLabels()
