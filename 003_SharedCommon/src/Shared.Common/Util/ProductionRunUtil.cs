@@ -4,7 +4,7 @@ namespace Shared.Util;
 
 public static class ProductionRunUtil
 {
-    /// <summary>What the production screens read of a production run: its egg grader, locations, batches, supplies and products, with their BOMs and packagings.</summary>
+    /// <summary>What the production screens read of a production run: its egg grader, locations, batches, supplies and products, each loaded as the production product search loads it (ProductUtil.ProductionRunIncludes).</summary>
     public static string[] Includes =>
     [
         nameof(ProductionRun.EggGrader),
@@ -33,22 +33,7 @@ public static class ProductionRunUtil
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.ProductionOrderDocument)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.ProductionRunProductBatches)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductType)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.UOM)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.EggGrade)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.EggSize)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.EggProductionSystem)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductEggSizeMappings)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductEggSizeMappings)}.{nameof(ProductEggSizeMapping.EggSize)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}.{nameof(BOM.Lines)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}.{nameof(BOM.Lines)}.{nameof(BOMLine.Product)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.BOMs)}.{nameof(BOM.Lines)}.{nameof(BOMLine.Product)}.{nameof(Product.ProductType)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.UOM)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.ProductPackagingLines)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.ProductPackagingLines)}.{nameof(ProductPackagingLine.Product)}",
-        $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{nameof(Product.ProductPackagings)}.{nameof(ProductPackaging.ProductPackagingLines)}.{nameof(ProductPackagingLine.Product)}.{nameof(Product.ProductType)}",
+        .. ProductUtil.ProductionRunIncludes.Select(i => $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.Product)}.{i}"),
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.BOM)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.BOM)}.{nameof(BOM.Lines)}",
         $"{nameof(ProductionRun.ProductionRunProducts)}.{nameof(ProductionRunProduct.BOM)}.{nameof(BOM.Lines)}.{nameof(BOMLine.Product)}",
