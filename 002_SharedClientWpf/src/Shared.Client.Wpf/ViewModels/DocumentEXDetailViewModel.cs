@@ -533,8 +533,42 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         [RelayCommand]
-        private void OriginDocumentSearch()
+        private async Task OriginDocumentSearch()
         {
+            DocumentECSearchDialog documentECSearchDialog = new(DocumentModel.Customer?.GetEntity());
+            bool? dialogResult = documentECSearchDialog.ShowDialog();
+
+            if (dialogResult != true || documentECSearchDialog.Result == null)
+            {
+                return;
+            }
+
+            var originDocument = await _documentService.FindByIdAsync(documentECSearchDialog.Result.Id!.Value, DocumentUtil.DocumentEXIncludes);
+
+            if (originDocument == null)
+            {
+                return;
+            }
+
+            if (DocumentModel.Customer == null && documentECSearchDialog.Result.Customer != null)
+            {
+                DocumentModel.Customer = new CustomerModel(documentECSearchDialog.Result.Customer);
+            }
+
+            foreach (var documentLine in originDocument.DocumentLines ?? new List<DocumentLine>())
+            {
+                documentLine.OriginDocumentId = originDocument.Id;
+                documentLine.OriginDocumentLineId = documentLine.Id;
+                documentLine.OriginDocumentLineNumber = documentLine.LineNumber;
+                documentLine.OrderedQuantity = documentLine.Quantity;
+                documentLine.Quantity = 0;
+                documentLine.Id = null;
+                documentLine.DocumentId = null;
+
+                DocumentModel.DocumentLines.Add(new DocumentLineModel(documentLine));
+            }
+
+            SourceDocuments.Add(originDocument);
         }
 
         [RelayCommand]

@@ -436,8 +436,39 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         [RelayCommand]
-        private void OriginDocumentSearch()
+        private async Task OriginDocumentSearch()
         {
+            DocumentRFSearchDialog documentRFSearchDialog = new(DocumentModel.Supplier);
+            bool? dialogResult = documentRFSearchDialog.ShowDialog();
+
+            if (dialogResult != true || documentRFSearchDialog.Result == null)
+            {
+                return;
+            }
+
+            var originDocument = await _documentService.FindByIdAsync(documentRFSearchDialog.Result.Id!.Value, DocumentUtil.DocumentRMIncludes);
+
+            if (originDocument == null)
+            {
+                return;
+            }
+
+            DocumentModel.Supplier ??= documentRFSearchDialog.Result.Supplier;
+
+            foreach (var documentLine in originDocument.DocumentLines ?? new List<DocumentLine>())
+            {
+                documentLine.OriginDocumentId = originDocument.Id;
+                documentLine.OriginDocumentLineId = documentLine.Id;
+                documentLine.OriginDocumentLineNumber = documentLine.LineNumber;
+                documentLine.OrderedQuantity = documentLine.Quantity;
+                documentLine.Quantity = 0;
+                documentLine.Id = null;
+                documentLine.DocumentId = null;
+
+                DocumentModel.DocumentLines.Add(new DocumentLineModel(documentLine));
+            }
+
+            SourceDocuments.Add(originDocument);
         }
         [RelayCommand]
         private void OriginDocumentClear()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using CloneExtensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Shared.Client.Wpf.TerminalDialogs;
@@ -222,12 +223,36 @@ public partial class EggReceiptViewModel : ObservableObject
     [RelayCommand]
     public async Task AddLine()
     {
+        DocumentLineDetailDialog documentLineDetailDialog = new(new Document(), new DocumentLine(), null, false);
+
+        if (documentLineDetailDialog.ShowDialog() != true || documentLineDetailDialog.Result == null)
+        {
+            return;
+        }
+
+        Items.Add(documentLineDetailDialog.Result);
+        await Task.CompletedTask;
     }
 
     [RelayCommand(CanExecute = nameof(CanEditLine))]
     public async Task EditLine()
     {
-        _ = SelectedItem;
+        var item = SelectedItem;
+
+        if (item == null)
+        {
+            return;
+        }
+
+        DocumentLineDetailDialog documentLineDetailDialog = new(new Document(), item.GetClone(), null, false);
+
+        if (documentLineDetailDialog.ShowDialog() != true || documentLineDetailDialog.Result == null)
+        {
+            return;
+        }
+
+        Items[Items.IndexOf(item)] = documentLineDetailDialog.Result;
+        await Task.CompletedTask;
     }
 
     public bool CanEditLine()

@@ -198,6 +198,14 @@ namespace Shared.Client.Wpf.ViewModels
         [RelayCommand]
         public void AddLine()
         {
+            var documentLineDetailDialog = new DocumentLineDetailDialog(DocumentModel.GetEntity(), new DocumentLine(), null, false);
+
+            if (documentLineDetailDialog.ShowDialog() != true || documentLineDetailDialog.Result is null)
+            {
+                return;
+            }
+
+            DocumentModel.DocumentLines.Add(new DocumentLineModel(documentLineDetailDialog.Result));
         }
 
         [RelayCommand(CanExecute = nameof(CanEditLine))]
@@ -209,6 +217,24 @@ namespace Shared.Client.Wpf.ViewModels
             }
 
             DocumentLine clone = SelectedDocumentLine.GetEntity().GetClone();
+
+            var documentLineDetailDialog = new DocumentLineDetailDialog(DocumentModel.GetEntity(), clone, null, false);
+
+            if (documentLineDetailDialog.ShowDialog() != true || documentLineDetailDialog.Result is null)
+            {
+                return;
+            }
+
+            int index = DocumentModel.DocumentLines.IndexOf(SelectedDocumentLine);
+
+            if (index < 0)
+            {
+                return;
+            }
+
+            DocumentModel.DocumentLines.RemoveAt(index);
+
+            DocumentModel.DocumentLines.Insert(index, new DocumentLineModel(documentLineDetailDialog.Result));
         }
 
         public bool CanEditLine()

@@ -348,7 +348,17 @@ public partial class InternalMovementViewModel : ObservableObject
             });
             return;
         }
-        List<DocumentLine> documentLines = [];
+        var originLocationId = SelectedOriginLocation.Id;
+        var allDocumentLines = await _documentLineService.GetAllAsync([
+            nameof(DocumentLine.Product),
+            nameof(DocumentLine.UOM),
+            nameof(DocumentLine.DocumentLineAllocations),
+            $"{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.DestinationHandlingUnit)}"
+        ]);
+        var movedDocumentLineIds = allDocumentLines.Where(l => l.OriginDocumentLineId.HasValue).Select(l => l.OriginDocumentLineId).ToHashSet();
+        List<DocumentLine> documentLines = allDocumentLines
+            .Where(l => (l.DocumentLineAllocations ?? []).Any(dla => dla.DestinationLocationId == originLocationId) && !movedDocumentLineIds.Contains(l.Id))
+            .ToList();
         var tcs = new TaskCompletionSource<bool>();
         System.Windows.Application.Current.Dispatcher.Invoke(() =>
         {
@@ -513,7 +523,13 @@ public partial class InternalMovementViewModel : ObservableObject
 
     public void ProcessBarcode(string lpnToMove)
     {
+        var line = AvailableLines.FirstOrDefault(l => (l.DocumentLineAllocations ?? []).Any(dla => dla.DestinationHandlingUnit?.HandlingUnitIdentifier == lpnToMove));
 
+        if (line != null)
+        {
+            AvailableLines.Remove(line);
+            SelectedLines.Add(line);
+        }
     }
 
     private string _buffer = string.Empty;
