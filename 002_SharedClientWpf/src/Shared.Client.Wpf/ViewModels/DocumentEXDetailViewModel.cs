@@ -555,16 +555,8 @@ namespace Shared.Client.Wpf.ViewModels
                 DocumentModel.Customer = new CustomerModel(documentECSearchDialog.Result.Customer);
             }
 
-            foreach (var documentLine in originDocument.DocumentLines ?? new List<DocumentLine>())
+            foreach (var documentLine in DocumentUtil.ToOriginDocumentLines(originDocument))
             {
-                documentLine.OriginDocumentId = originDocument.Id;
-                documentLine.OriginDocumentLineId = documentLine.Id;
-                documentLine.OriginDocumentLineNumber = documentLine.LineNumber;
-                documentLine.OrderedQuantity = documentLine.Quantity;
-                documentLine.Quantity = 0;
-                documentLine.Id = null;
-                documentLine.DocumentId = null;
-
                 DocumentModel.DocumentLines.Add(new DocumentLineModel(documentLine));
             }
 

@@ -455,16 +455,8 @@ namespace Shared.Client.Wpf.ViewModels
 
             DocumentModel.Supplier ??= documentRFSearchDialog.Result.Supplier;
 
-            foreach (var documentLine in originDocument.DocumentLines ?? new List<DocumentLine>())
+            foreach (var documentLine in DocumentUtil.ToOriginDocumentLines(originDocument))
             {
-                documentLine.OriginDocumentId = originDocument.Id;
-                documentLine.OriginDocumentLineId = documentLine.Id;
-                documentLine.OriginDocumentLineNumber = documentLine.LineNumber;
-                documentLine.OrderedQuantity = documentLine.Quantity;
-                documentLine.Quantity = 0;
-                documentLine.Id = null;
-                documentLine.DocumentId = null;
-
                 DocumentModel.DocumentLines.Add(new DocumentLineModel(documentLine));
             }
 

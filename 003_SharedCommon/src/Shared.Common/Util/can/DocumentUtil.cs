@@ -364,6 +364,25 @@ namespace Shared.Util
                 : dateTime.Date;
         }
 
+        /// <summary>
+        /// Turns the lines of <paramref name="originDocument"/> into new lines that name it as their origin: ordered quantity from the quantity, quantity 0, no ids.
+        /// </summary>
+        public static List<DocumentLine> ToOriginDocumentLines(Document originDocument)
+        {
+            foreach (var documentLine in originDocument.DocumentLines ?? [])
+            {
+                documentLine.OriginDocumentId = originDocument.Id;
+                documentLine.OriginDocumentLineId = documentLine.Id;
+                documentLine.OriginDocumentLineNumber = documentLine.LineNumber;
+                documentLine.OrderedQuantity = documentLine.Quantity;
+                documentLine.Quantity = 0;
+                documentLine.Id = null;
+                documentLine.DocumentId = null;
+            }
+
+            return originDocument.DocumentLines ?? [];
+        }
+
         public static async Task<List<Document>> GetUnsentCustomerOrders(IDocumentService documentService, DateTime minPromisedDeliveryDate, EggProductionSystem? eggProductionSystem = null)
         {
             string[] includes = ["Customer", "DocumentLines", "DocumentLines.Product", "DocumentLines.Product.ProductType", "DocumentLines.UOM"];
