@@ -53,6 +53,20 @@ public class DocumentUtilTests
             f => Assert.Equal((DocumentType.EXId, DocumentStatus.FinishedId, (DateTime?)null), (f.DocumentTypeId, Assert.Single(f.DocumentStatusIds!), f.MinPromisedDeliveryDate)));
     }
 
+    [Fact]
+    public async Task UnsentCustomerOrdersOfAllSystemsSubtractEveryShipment()
+    {
+        DocumentLine twiceShipped = Line(10, PackagedEgg, SystemX);
+        Document shippedInTwo = Doc(twiceShipped), open = Doc(Line(5, PackagedEgg, SystemY));
+        List<Document> exports = [Doc(Line(4, PackagedEgg, SystemX, twiceShipped.Id)), Doc(Line(6, PackagedEgg, SystemX, twiceShipped.Id))];
+        var service = Fake<IDocumentService>.With(("GetAllAsync", a =>
+            Task.FromResult(((DocumentFilter)a[0]!).DocumentTypeId == DocumentType.ECId ? new List<Document> { shippedInTwo, open } : exports)));
+
+        var result = await DocumentUtil.GetUnsentCustomerOrders(service, new DateTime(2025, 3, 1));
+
+        Assert.Equal(new[] { open }, result);
+    }
+
     [Theory]
     [InlineData("")]
     [InlineData("EC")]

@@ -94,6 +94,15 @@ public class ModelTests
     }
 
     [Fact]
+    public void EggProductionSystemsOfTheRunSkipSuppliesWithoutOne()
+    {
+        var system = new EggProductionSystem { Id = Guid.NewGuid() };
+        var run = new ProductionRunModel(new ProductionRun { ProductionRunSupplies = [new() { EggProductionSystem = system }, new(), new() { EggProductionSystem = system }] });
+
+        Assert.Equal(new[] { system }, run.GetAllEggProductionSystems());
+    }
+
+    [Fact]
     public void LaneOutputsOfTheActiveProductsOnTheCurrentBatch()
     {
         var batchId = Guid.NewGuid();

@@ -160,6 +160,6 @@ public class UtilityTests
             PackingDate = new DateTime(2025, 5, 1), BestBeforeDate = new DateTime(2025, 5, 29), LotCode = "L7", TradeLotCode = "T0507", Quantity = 6, Gtin = "5601234567892",
         };
 
-        Assert.Equal(("(01)5601234567892(15)250529(30)6", "(10)T0507", "https://id.gs1.org/01/5601234567892/10/L7?15=250529&30=6"), (label.Gs1Barcode1, label.Gs1Barcode2, label.QRCode));
+        Assert.Equal(("(01)5601234567892(15)250529(30)6", "(10)T0507", "https://id.gs1.org/01/5601234567892/10/T0507?15=250529&30=6"), (label.Gs1Barcode1, label.Gs1Barcode2, label.QRCode));
     }
 }

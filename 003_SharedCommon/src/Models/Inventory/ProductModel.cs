@@ -77,6 +77,7 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
                         }
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
+                case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
                     if (e.OldItems != null)
                         foreach (ProductUomModel pu in e.OldItems)
                         {
@@ -85,6 +86,19 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
                             if (pu.UseInPurchase) _availablePurchaseUoms.Remove(pu.UOM);
                             if (pu.UseInSales) _availableSalesUoms.Remove(pu.UOM);
                         }
+                    if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
+                        goto case System.Collections.Specialized.NotifyCollectionChangedAction.Add;
+                    break;
+                case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
+                    _availableUoms.Clear();
+                    _availablePurchaseUoms.Clear();
+                    _availableSalesUoms.Clear();
+                    if (product.UOM != null)
+                    {
+                        _availableUoms.Add(product.UOM);
+                        _availablePurchaseUoms.Add(product.UOM);
+                        _availableSalesUoms.Add(product.UOM);
+                    }
                     break;
             }
         };

@@ -401,8 +401,9 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
     public List<EggProductionSystem> GetAllEggProductionSystems()
     {
         return this.ProductionRunSupplies.Select(x => x.EggProductionSystem)
-                .DistinctBy(x => x.Id)
-                .ToList();
+                .Where(x => x is not null)
+                .DistinctBy(x => x!.Id)
+                .ToList()!;
     }
 
     public List<EggProductionSystem> GetNextEggProductionSystemsForScope(IEnumerable<LaneGroup> groups)

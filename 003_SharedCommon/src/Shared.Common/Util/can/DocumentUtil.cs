@@ -400,7 +400,7 @@ namespace Shared.Util
             };
             var exports = await documentService.GetAllAsync(orderFilter, includes);
             var data = orders.SelectMany(x => x.DocumentLines.Select(y => new { document = x, line = y }))
-                .Where(x => x.line.Product?.ProductType?.Code == "packagedegg" && x.line.Product.EggProductionSystemId != null && x.line.Product.EggProductionSystemId == eggProductionSystem?.Id)
+                .Where(x => x.line.Product?.ProductType?.Code == "packagedegg" && x.line.Product.EggProductionSystemId != null && (eggProductionSystem == null || x.line.Product.EggProductionSystemId == eggProductionSystem.Id))
                 .ToList();
             var lineIds = data.Select(x => x.line.Id).ToList();
 
@@ -408,8 +408,7 @@ namespace Shared.Util
                 .Where(x => x.line.OriginDocumentLineId != null && lineIds.Contains(x.line.OriginDocumentLineId.Value));
             foreach (var d in data)
             {
-                var l = lines.FirstOrDefault(l => l.line.OriginDocumentLineId == d.line.Id);
-                if (l != null)
+                foreach (var l in lines.Where(l => l.line.OriginDocumentLineId == d.line.Id))
                 {
                     d.line.Quantity -= l.line.Quantity;
                 }

@@ -18,6 +18,6 @@ namespace Shared.Common.Dtos
         public required string Gtin { get; set; }
         public string Gs1Barcode1 => $"(01){Gtin}(15){BestBeforeDate:yyMMdd}(30){Quantity:0}";
         public string Gs1Barcode2 => "(10)" + TradeLotCode;
-        public string QRCode => $"https://id.gs1.org/01/{Gtin}/10/{LotCode}?15={BestBeforeDate:yyMMdd}&30={Quantity:0}";
+        public string QRCode => $"https://id.gs1.org/01/{Gtin}/10/{TradeLotCode}?15={BestBeforeDate:yyMMdd}&30={Quantity:0}";
     }
 }
