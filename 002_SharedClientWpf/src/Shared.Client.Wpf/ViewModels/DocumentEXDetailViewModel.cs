@@ -399,6 +399,10 @@ namespace Shared.Client.Wpf.ViewModels
 
             DocumentModel = new DocumentModel(document);
             IsClosed = false;
+            IsLeased = false;
+            LeasedBy = string.Empty;
+            HandlingUnits.Clear();
+            SourceDocuments.Clear();
             DocumentModel.PropertyChanged += DocumentModel_PropertyChanged;
             RefreshVisibilities();
         }
@@ -417,6 +421,9 @@ namespace Shared.Client.Wpf.ViewModels
             DocumentModel.Date = DateTime.Today;
             DocumentModel.DocumentStatus = GetInitialDocumentStatus();
             IsClosed = false;
+            IsLeased = false;
+            LeasedBy = string.Empty;
+            HandlingUnits.Clear();
             
             DocumentModel.PropertyChanged += DocumentModel_PropertyChanged;
             RefreshProductPackaginColumnVisibility();
@@ -440,6 +447,11 @@ namespace Shared.Client.Wpf.ViewModels
             {
                 IsLeased = true;
                 LeasedBy = _terminals.FirstOrDefault(t => t.Id == documentLeasing.TerminalId)?.Name ?? "Desconhecido";
+            }
+            else
+            {
+                IsLeased = false;
+                LeasedBy = string.Empty;
             }
 
             DocumentModel = new DocumentModel(document);
@@ -543,6 +555,11 @@ namespace Shared.Client.Wpf.ViewModels
                 return;
             }
 
+            if (SourceDocuments.Any(d => d.Id == documentECSearchDialog.Result.Id))
+            {
+                return;
+            }
+
             var originDocument = await _documentService.FindByIdAsync(documentECSearchDialog.Result.Id!.Value, DocumentUtil.DocumentEXIncludes);
 
             if (originDocument == null)
@@ -566,7 +583,12 @@ namespace Shared.Client.Wpf.ViewModels
         [RelayCommand]
         private void OriginDocumentClear()
         {
-            DocumentModel.Customer = null;
+            foreach (var l in DocumentModel.DocumentLines.Where(l => l.OriginDocumentId != null).ToList())
+            {
+                DocumentModel.DocumentLines.Remove(l);
+            }
+
+            SourceDocuments.Clear();
         }
 
         [RelayCommand]
@@ -655,6 +677,7 @@ namespace Shared.Client.Wpf.ViewModels
             DocumentModel.DocumentLines.Remove(SelectedLine);
             if (DocumentModel.DocumentLines.Count == 0)
             {
+                SourceDocuments.Clear();
                 return;
             }
 
@@ -1084,10 +1107,12 @@ namespace Shared.Client.Wpf.ViewModels
                     }
 
                     var gtin = parseResult.Gs1Data.Gtin ?? parseResult.Gs1Data.TradeItemGtin;
-                    if(string.IsNullOrWhiteSpace(gtin))
+                    if(!string.IsNullOrWhiteSpace(gtin))
                     {
                         var productPackaging = (parseResult.Product.ProductPackagings ?? new List<ProductPackaging>())
-                            .FirstOrDefault(pp => pp.GTIN == gtin);
+                            .FirstOrDefault(pp => pp.GTIN?.TrimStart('0') == gtin.TrimStart('0'));
+                        await LoadProductAsync(parseResult.Product.Id.Value, productPackaging?.Id, null, null, 1);
+                        return true;
                     }
                 }
                 else
@@ -1139,7 +1164,7 @@ namespace Shared.Client.Wpf.ViewModels
             }
 
             var documentLine = DocumentModel.DocumentLines.FirstOrDefault(dl =>
-                dl.Product.Id == productId &&
+                dl.Product?.Id == productId &&
                 dl.ProductPackaging?.Id == productPackagingId
             );
 

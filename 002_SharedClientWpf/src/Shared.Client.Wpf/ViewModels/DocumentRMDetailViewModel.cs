@@ -315,6 +315,8 @@ namespace Shared.Client.Wpf.ViewModels
 
             DocumentModel = new DocumentModel(document);
             IsClosed = false;
+            HandlingUnits.Clear();
+            SourceDocuments.Clear();
 
             DocumentModel.PropertyChanged += DocumentModel_PropertyChanged;
 
@@ -338,6 +340,7 @@ namespace Shared.Client.Wpf.ViewModels
             DocumentModel.DocumentStatus = GetInitialDocumentStatus();
 
             IsClosed = false;
+            HandlingUnits.Clear();
 
             DocumentModel.PropertyChanged += DocumentModel_PropertyChanged;
 
@@ -446,6 +449,11 @@ namespace Shared.Client.Wpf.ViewModels
                 return;
             }
 
+            if (SourceDocuments.Any(d => d.Id == documentRFSearchDialog.Result.Id))
+            {
+                return;
+            }
+
             var originDocument = await _documentService.FindByIdAsync(documentRFSearchDialog.Result.Id!.Value, DocumentUtil.DocumentRMIncludes);
 
             if (originDocument == null)
@@ -465,7 +473,12 @@ namespace Shared.Client.Wpf.ViewModels
         [RelayCommand]
         private void OriginDocumentClear()
         {
-            DocumentModel.Customer = null;
+            foreach (var l in DocumentModel.DocumentLines.Where(l => l.OriginDocumentId.HasValue).ToList())
+            {
+                DocumentModel.DocumentLines.Remove(l);
+            }
+
+            SourceDocuments.Clear();
         }
 
         public async Task LoadProduct(DocumentLineModel documentLine, Guid productId)
@@ -581,6 +594,7 @@ namespace Shared.Client.Wpf.ViewModels
 
             if (DocumentModel.DocumentLines.Count == 0)
             {
+                SourceDocuments.Clear();
                 return;
             }
 
@@ -718,7 +732,7 @@ namespace Shared.Client.Wpf.ViewModels
             if(document.DocumentStatus.Code == "finished")
             {
                 // check stock availability
-                if (document.DocumentLines.Any(dl => dl.OrderedQuantity < (dl.DocumentLineAllocations ?? new List<DocumentLineAllocation>()).Sum(dla => dla.Quantity)))
+                if (document.DocumentLines.Any(dl => dl.OrderedQuantity > (dl.DocumentLineAllocations ?? new List<DocumentLineAllocation>()).Sum(dla => dla.Quantity)))
                 {
                     if(_messageDialogService.Show("Existem linha não satisfeitas\n Tem a certeza que quer fechar o documento?", "Confirmação", MessageDialogButton.OKCancel, MessageDialogIcon.Question) == MessageDialogResult.Cancel)
                     {
