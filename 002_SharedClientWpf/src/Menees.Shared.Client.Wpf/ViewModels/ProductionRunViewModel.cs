@@ -2253,7 +2253,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
                 return false;
             }
 
-            if (replenishment.Lines.Count > 1)
+            if (replenishment.Lines.Count > 0)
             {
                 var firstLot = replenishment.Lines.First();
                 if (stockLevel.Lot.EggProducerCode != firstLot.StockLevel.Lot!.EggProducerCode)

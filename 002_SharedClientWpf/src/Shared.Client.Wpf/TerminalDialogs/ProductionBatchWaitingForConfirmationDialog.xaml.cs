@@ -31,6 +31,7 @@ public partial class ProductionBatchWaitingForConfirmationDialog : TerminalDialo
     private ProductionRunModel productionRunModel;
 
     [ObservableProperty]
+    [NotifyCanExecuteChangedFor(nameof(ConfirmByproductsCommand))]
     private ProductionBatchModel productionBatchModel;
 
     [ObservableProperty]
@@ -63,11 +64,19 @@ public partial class ProductionBatchWaitingForConfirmationDialog : TerminalDialo
 
         DataContext = this;
 
-        _entityEventStore.RegisterHandler<EntityUpdatedEvent<ProductionRun>>(
-        (evt) =>
+        var productionRunUpdatedHandler = _entityEventStore.RegisterHandler<EntityUpdatedEvent<ProductionRun>>(
+        async (evt) =>
         {
-            RefreshProductionBatchAsync();
+            try
+            {
+                await RefreshProductionBatchAsync();
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - ProductionBatchWaitingForConfirmationDialog.RefreshProductionBatchAsync");
+            }
         });
+        Closed += (_, _) => productionRunUpdatedHandler.Dispose();
 
         StartForceCloseDelayAsync();
         InitializeAsync();
@@ -143,9 +152,20 @@ public partial class ProductionBatchWaitingForConfirmationDialog : TerminalDialo
             return;
         }
 
-        await _productionRunService.ConfirmBatchByproductsAsync(
-            ProductionBatchModel.ProductionRunId!.Value,
-            ProductionBatchModel.Id!.Value);
+        try
+        {
+            await _productionRunService.ConfirmBatchByproductsAsync(
+                ProductionBatchModel.ProductionRunId!.Value,
+                ProductionBatchModel.Id!.Value);
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(
+                $"Erro: {ex.Message}",
+                "Erro",
+                Shared.Ui.Enums.MessageDialogButton.OK,
+                Shared.Ui.Enums.MessageDialogIcon.Error);
+        }
     }
 
     private bool CanConfirmByproducts()

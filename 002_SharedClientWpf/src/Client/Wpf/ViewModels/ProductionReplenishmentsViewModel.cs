@@ -359,7 +359,7 @@ namespace Shared.Client.Wpf.ViewModels
             if (SelectedReplenishment.Parent.Product!.ProductType!.Code == "rawegg")
             {
                 ProductionRunSupplyModel? nextSupply = ProductionRunModel.ProductionRunSupplies
-                    .OrderBy(x => x.IsNext)
+                    .OrderByDescending(x => x.IsNext)
                     .ThenBy(x => x.SortOrder)
                     .FirstOrDefault();
 
@@ -635,7 +635,7 @@ namespace Shared.Client.Wpf.ViewModels
                     return false;
                 }
 
-                if (replenishment.Lines.Count > 1)
+                if (replenishment.Lines.Count > 0)
                 {
                     ProductionReplenishmentLineModel firstReplenishmentLine = replenishment.Lines.First();
 

@@ -227,6 +227,12 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
 
         if (productionRun == null)
         {
+            _uiThreadHelper.RunOnUIThread(() =>
+            {
+                Items.Clear();
+                SelectedItem = null;
+                RefreshStats();
+            });
             return;
         }
 
@@ -429,9 +435,20 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
             return;
         }
 
-        await _productionRunService.ConfirmBatchFinishedProductsAsync(
-            SelectedItem.ProductionRunProduct!.ProductionRunId!.Value,
-            SelectedItem.ProductionBatch.Id!.Value);
+        try
+        {
+            var response = await _productionRunService.ConfirmBatchFinishedProductsAsync(
+                SelectedItem.ProductionRunProduct!.ProductionRunId!.Value,
+                SelectedItem.ProductionBatch.Id!.Value);
+
+            await _entityEventStore.Raise(new Shared.Events.EntityUpdatedEvent<ProductionRun>(response));
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Erro ao confirmar lote de produção");
+            _messageDialogService.Show($"Erro: {ex.Message}", "Erro Interno",
+                MessageDialogButton.OK, MessageDialogIcon.Error);
+        }
     }
 
     private bool CanConfirmProductionBatch()
@@ -474,7 +491,17 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
 
         var (printLabel, printer, reportFile, numCopies) = dialog.Result.Value;
 
-        await IncrementProduction();
+        try
+        {
+            await PrivateIncrementProduction();
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Erro ao incrementar produção");
+            _messageDialogService.Show($"Erro: {ex.Message}", "Erro Interno",
+                MessageDialogButton.OK, MessageDialogIcon.Error);
+            return;
+        }
 
         if (printLabel)
         {
@@ -532,7 +559,17 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
             return;
         }
 
-        await PrivateIncrementProduction(isManual: true);
+        try
+        {
+            await PrivateIncrementProduction(isManual: true);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Erro ao incrementar produção");
+            _messageDialogService.Show($"Erro: {ex.Message}", "Erro Interno",
+                MessageDialogButton.OK, MessageDialogIcon.Error);
+            return;
+        }
 
         var (printer, reportFile, numCopies) = dialog.Result.Value;
 
@@ -706,7 +743,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
             SizesCode = ProductUtil.GetEggSizeCode(productionRunProduct.Product),
             SizesDescription = ProductUtil.GetEggSizeDescription(productionRunProduct.Product),
             PackingDate = DateTime.Today,
-            BestBeforeDate = DateTime.Today,
+            BestBeforeDate = productionBatch.BestBeforeDate!.Value.Date,
             LotCode = productionBatch.BatchCode,
             TradeLotCode = productionBatch.TradeLotCode,
             Quantity = quantity_per_CP,
