@@ -82,6 +82,7 @@ public partial class StockEntryViewModel : ObservableObject
     private User _user;
     private List<UOM> _uoms = [];
     private EggEntryTerminalState _screenState = new();
+    private int _refreshVersion;
 
     #region Properties
 
@@ -539,141 +540,165 @@ public partial class StockEntryViewModel : ObservableObject
 
     protected async Task RefreshWarehouses()
     {
-        await _uiThreadHelper.RunOnUIThreadAsync(async () =>
+        try
         {
-            Warehouses.Clear();
-
-            if (SelectedPavilion == null)
+            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
             {
-                return;
-            }
+                Warehouses.Clear();
 
-            var warehouses = await _locationService.GetAllAsync(
-                new LocationFilter()
+                if (SelectedPavilion == null)
                 {
-                    HasStock = true,
-                    ParentId = _terminalBuilding.Id.Value,
-                },
-                includes: ["Parent"]);
+                    return;
+                }
 
-            var selectedWarehouseId = SelectedWarehouse?.Id;
+                var warehouses = await _locationService.GetAllAsync(
+                    new LocationFilter()
+                    {
+                        HasStock = true,
+                        ParentId = _terminalBuilding.Id.Value,
+                    },
+                    includes: ["Parent"]);
 
-            SelectedWarehouse = null;
-            Warehouses.Clear();
-            foreach (var w in warehouses)
-            {
-                Warehouses.Add(w);
-            }
+                var selectedWarehouseId = SelectedWarehouse?.Id;
 
-            if (selectedWarehouseId != null)
-            {
-                SelectedWarehouse = Warehouses.FirstOrDefault(w => w.Id == selectedWarehouseId);
-            }
+                SelectedWarehouse = null;
+                Warehouses.Clear();
+                foreach (var w in warehouses)
+                {
+                    Warehouses.Add(w);
+                }
 
-            if (SelectedWarehouse == null && Warehouses.Count > 0)
-            {
-                SelectedWarehouse = Warehouses.FirstOrDefault();
-            }
-        });
+                if (selectedWarehouseId != null)
+                {
+                    SelectedWarehouse = Warehouses.FirstOrDefault(w => w.Id == selectedWarehouseId);
+                }
+
+                if (SelectedWarehouse == null && Warehouses.Count > 0)
+                {
+                    SelectedWarehouse = Warehouses.FirstOrDefault();
+                }
+            });
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Erro - StockEntryViewModel.RefreshWarehouses");
+            _messageDialogService.Show(
+                e.Message,
+                "Erro - StockEntryViewModel.RefreshWarehouses",
+                MessageDialogButton.OK,
+                MessageDialogIcon.Error);
+        }
     }
 
     protected async Task RefreshProducts()
     {
-        await _uiThreadHelper.RunOnUIThreadAsync(async () =>
+        try
         {
-            if (SelectedPavilion == null || string.IsNullOrWhiteSpace(SelectedPavilion.EggProducerCode))
+            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
             {
-                Products.Clear();
-                return;
-            }
-
-            if (!int.TryParse(SelectedPavilion.EggProducerCode.AsSpan(0, 1), out var eggProductionSystemCode))
-            {
-                Products.Clear();
-                return;
-            }
-
-            var eggProductionSystem =
-                _eggProductionSystems.First(e => e.Code == eggProductionSystemCode);
-
-            var products = (await _productService.GetOfTypeAsync(
-                    _rawEggType.Id.Value,
-                    includes: [
-                        // head egg: level 1
-                        nameof(Product.EggProductionSystem),
-                        nameof(Product.PackSpecProducts),
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.TotalQuantityUOM)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.HandlingUnitType)}",
-                        // pack spec level: level 2
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}",
-                        // pack spec material level: level 3 (include product deeply for packaging material checks)
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}.{nameof(Product.ProductType)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}.{nameof(Product.StockTrackingType)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}.{nameof(Product.UOM)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.UOM)}",
-                        $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.SeparatorProduct)}",
-                        // product related entities
-                        nameof(Product.ProductType),
-                        nameof(Product.StockTrackingType),
-                        nameof(Product.UOM),
-                    ])
-                ).Where(p => p.EggProductionSystemId == eggProductionSystem.Id).ToList();
-
-            var selectedProductId = SelectedProduct?.Id;
-            var selectedPackSpecProductId = SelectedPackSpecProduct?.Id;
-
-            Products.Clear();
-            foreach (var product in products)
-            {
-                product.PackSpecProducts?.Sort((a, b) =>
+                if (SelectedPavilion == null || string.IsNullOrWhiteSpace(SelectedPavilion.EggProducerCode))
                 {
-                    var nameComparison = string.Compare(a.PackSpec?.Name, b.PackSpec?.Name,
-                        StringComparison.OrdinalIgnoreCase);
+                    Products.Clear();
+                    return;
+                }
 
-                    if (nameComparison != 0)
+                if (!int.TryParse(SelectedPavilion.EggProducerCode.AsSpan(0, 1), out var eggProductionSystemCode))
+                {
+                    Products.Clear();
+                    return;
+                }
+
+                var eggProductionSystem =
+                    _eggProductionSystems.First(e => e.Code == eggProductionSystemCode);
+
+                var products = (await _productService.GetOfTypeAsync(
+                        _rawEggType.Id.Value,
+                        includes: [
+                            // head egg: level 1
+                            nameof(Product.EggProductionSystem),
+                            nameof(Product.PackSpecProducts),
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.TotalQuantityUOM)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.HandlingUnitType)}",
+                            // pack spec level: level 2
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}",
+                            // pack spec material level: level 3 (include product deeply for packaging material checks)
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}.{nameof(Product.ProductType)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}.{nameof(Product.StockTrackingType)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.Product)}.{nameof(Product.UOM)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.UOM)}",
+                            $"{nameof(Product.PackSpecProducts)}.{nameof(PackSpecProduct.PackSpec)}.{nameof(Common.Entities.PackSpec.PackSpecLevels)}.{nameof(PackSpecLevel.PackSpecMaterials)}.{nameof(PackSpecMaterial.SeparatorProduct)}",
+                            // product related entities
+                            nameof(Product.ProductType),
+                            nameof(Product.StockTrackingType),
+                            nameof(Product.UOM),
+                        ])
+                    ).Where(p => p.EggProductionSystemId == eggProductionSystem.Id).ToList();
+
+                var selectedProductId = SelectedProduct?.Id;
+                var selectedPackSpecProductId = SelectedPackSpecProduct?.Id;
+
+                Products.Clear();
+                foreach (var product in products)
+                {
+                    product.PackSpecProducts?.Sort((a, b) =>
                     {
-                        return nameComparison;
+                        var nameComparison = string.Compare(a.PackSpec?.Name, b.PackSpec?.Name,
+                            StringComparison.OrdinalIgnoreCase);
+
+                        if (nameComparison != 0)
+                        {
+                            return nameComparison;
+                        }
+
+                        return b.TotalQuantity.CompareTo(a.TotalQuantity);
+                    });
+
+                    Products.Add(product);
+                }
+
+                SelectedProduct = null;
+                if (selectedProductId != null)
+                {
+                    var selectedProduct = Products.FirstOrDefault(p => p.Id == selectedProductId);
+                    if (selectedProduct != null)
+                    {
+                        SelectedProduct = selectedProduct;
                     }
-
-                    return b.TotalQuantity.CompareTo(a.TotalQuantity);
-                });
-
-                Products.Add(product);
-            }
-
-            SelectedProduct = null;
-            if (selectedProductId != null)
-            {
-                var selectedProduct = Products.FirstOrDefault(p => p.Id == selectedProductId);
-                if (selectedProduct != null)
-                {
-                    SelectedProduct = selectedProduct;
                 }
-            }
 
-            if (SelectedProduct == null && Products.Count > 0)
-            {
-                SelectedProduct = Products.FirstOrDefault();
-            }
-
-            SelectedPackSpecProduct = null;
-            if (selectedPackSpecProductId != null)
-            {
-                SelectedPackSpecProduct =
-                    SelectedProduct?.PackSpecProducts?.FirstOrDefault(psp => psp.Id == selectedPackSpecProductId);
-            }
-
-            if (SelectedPackSpecProduct == null)
-            {
-                if (SelectedProduct?.PackSpecProducts?.Count > 0)
+                if (SelectedProduct == null && Products.Count > 0)
                 {
-                    SelectedPackSpecProduct = SelectedProduct?.PackSpecProducts?.FirstOrDefault();
+                    SelectedProduct = Products.FirstOrDefault();
                 }
-            }
-        });
+
+                SelectedPackSpecProduct = null;
+                if (selectedPackSpecProductId != null)
+                {
+                    SelectedPackSpecProduct =
+                        SelectedProduct?.PackSpecProducts?.FirstOrDefault(psp => psp.Id == selectedPackSpecProductId);
+                }
+
+                if (SelectedPackSpecProduct == null)
+                {
+                    if (SelectedProduct?.PackSpecProducts?.Count > 0)
+                    {
+                        SelectedPackSpecProduct = SelectedProduct?.PackSpecProducts?.FirstOrDefault();
+                    }
+                }
+            });
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Erro - StockEntryViewModel.RefreshProducts");
+            _messageDialogService.Show(
+                e.Message,
+                "Erro - StockEntryViewModel.RefreshProducts",
+                MessageDialogButton.OK,
+                MessageDialogIcon.Error);
+        }
     }
 
     protected async Task RefreshUOMs()
@@ -683,44 +708,63 @@ public partial class StockEntryViewModel : ObservableObject
 
     protected async Task RefreshPackagingMaterialStocks()
     {
-        await _uiThreadHelper.RunOnUIThreadAsync(async () =>
+        var version = ++_refreshVersion;
+
+        try
         {
-            PackagingMaterialStocks.Clear();
-
-            if (SelectedPackSpecProduct == null)
+            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
             {
-                return;
-            }
+                PackagingMaterialStocks.Clear();
 
-            if (SelectedWarehouse == null)
-            {
-                return;
-            }
+                if (SelectedPackSpecProduct == null)
+                {
+                    return;
+                }
 
-            var qt = 1;
-            // Número de tabuleiros
-            if (SelectedPackSpecProduct.TotalQuantity > decimal.Zero)
-            {
-                qt = (int)Math.Floor(Quantity);
-            }
+                if (SelectedWarehouse == null)
+                {
+                    return;
+                }
 
-            if (qt <= 0)
-            {
-                return;
-            }
+                var qt = 1;
+                // Número de tabuleiros
+                if (SelectedPackSpecProduct.TotalQuantity > decimal.Zero)
+                {
+                    qt = (int)Math.Floor(Quantity);
+                }
 
-            var quantityPerLine = GetSelectedUomQuantity() / qt;
+                if (qt <= 0)
+                {
+                    return;
+                }
 
-            var stocks = await _packagingMaterialService.GetPackagingMaterialStockAsync(
-                SelectedPackSpecProduct,
-                quantityPerLine,
-                SelectedWarehouse.Id.Value);
+                var quantityPerLine = GetSelectedUomQuantity() / qt;
 
-            foreach (var stock in stocks)
-            {
-                PackagingMaterialStocks.Add(stock);
-            }
-        });
+                var stocks = await _packagingMaterialService.GetPackagingMaterialStockAsync(
+                    SelectedPackSpecProduct,
+                    quantityPerLine,
+                    SelectedWarehouse.Id.Value);
+
+                if (version != _refreshVersion)
+                {
+                    return;
+                }
+
+                foreach (var stock in stocks)
+                {
+                    PackagingMaterialStocks.Add(stock);
+                }
+            });
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Erro - StockEntryViewModel.RefreshPackagingMaterialStocks");
+            _messageDialogService.Show(
+                e.Message,
+                "Erro - StockEntryViewModel.RefreshPackagingMaterialStocks",
+                MessageDialogButton.OK,
+                MessageDialogIcon.Error);
+        }
     }
 
     protected async Task<bool> Validate()
@@ -797,9 +841,12 @@ public partial class StockEntryViewModel : ObservableObject
             return await Task.FromResult(false);
         }
 
-        foreach (var stock in PackagingMaterialStocks)
+        // required quantities are per line, and Save books them once per line
+        var numberOfLines = SelectedPackSpecProduct.TotalQuantity > decimal.Zero ? (int)Math.Floor(Quantity) : 1;
+
+        foreach (var stock in PackagingMaterialStocks.GroupBy(s => s.Product.Id))
         {
-            if (stock.RequiredQuantity > stock.AvailableQuantity)
+            if (stock.Sum(s => s.RequiredQuantity) * numberOfLines > stock.First().AvailableQuantity)
             {
                 _messageDialogService.Show("Materiais de Embalamento - stock insuficiente",
                     "Erro validação",
@@ -893,7 +940,10 @@ public partial class StockEntryViewModel : ObservableObject
 
             if (!int.TryParse(SelectedPavilion.EggProducerCode.AsSpan(0, 1), out var eggProductionSystemCode))
             {
-                Products.Clear();
+                _messageDialogService.Show("Pavilhao com código de produtor inválido",
+                    "Erro validação",
+                    MessageDialogButton.OK,
+                    MessageDialogIcon.Warning);
                 return;
             }
 

@@ -87,6 +87,9 @@ public partial class EggTransportViewModel : ObservableObject
     private DocumentStatus? _inTransitDocumentStatus;
     private ProductType? _rawEggProductType;
     private List<DocumentStatus> _documentStatuses = new();
+    private bool _restoringOriginLocation;
+    private int _refreshVersion;
+    private int _destinationRefreshVersion;
 
     [ObservableProperty] public partial ObservableCollection<Employee> Employees { get; set; } = new();
     [ObservableProperty] public partial Location? SelectedOriginLocation { get; set; }
@@ -113,6 +116,8 @@ public partial class EggTransportViewModel : ObservableObject
 
     partial void OnSelectedOriginLocationChanged(Location? oldValue, Location? newValue)
     {
+        if (_restoringOriginLocation) { return; }
+
         SelectedHandlingUnits.Clear();
         RefreshAvailableHandlingUnits();
         RefreshDestinationLocations();
@@ -240,6 +245,7 @@ public partial class EggTransportViewModel : ObservableObject
             await RefreshEmployees();
             await RefreshTerminal();
             await RefreshData();
+            await RefreshLocations();
 
             SelectedOriginLocation = OriginLocations.FirstOrDefault();
             SelectedDestinationLocation = DestinationLocations.FirstOrDefault();
@@ -402,6 +408,7 @@ public partial class EggTransportViewModel : ObservableObject
 
             var selectedLocationId = SelectedOriginLocation?.Id;
 
+            _restoringOriginLocation = true;
             OriginLocations.Clear();
             foreach (var location in locations)
             {
@@ -415,78 +422,109 @@ public partial class EggTransportViewModel : ObservableObject
                 SelectedOriginLocation = OriginLocations.FirstOrDefault(p => p.Id == selectedLocationId);
             }
 
+            _restoringOriginLocation = false;
+
+            if (SelectedOriginLocation?.Id != selectedLocationId)
+            {
+                OnSelectedOriginLocationChanged(null, SelectedOriginLocation);
+            }
+
         });
     }
     protected async Task RefreshDestinationLocations()
     {
-        await _uiThreadHelper.RunOnUIThreadAsync(async () =>
+        var version = ++_destinationRefreshVersion;
+
+        try
         {
-            DestinationLocations.Clear();
-
-            if (SelectedOriginLocation == null)
+            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
             {
-                return;
-            }
+                DestinationLocations.Clear();
+
+                if (SelectedOriginLocation == null)
+                {
+                    return;
+                }
 
 
-            var buildingId = SelectedOriginLocation!.ParentId ?? SelectedOriginLocation!.Id!.Value;
-            var includes = new[] { nameof(Location.Parent) };
+                var buildingId = SelectedOriginLocation!.ParentId ?? SelectedOriginLocation!.Id!.Value;
+                var includes = new[] { nameof(Location.Parent) };
 
-            var locations = (await _locationService.GetAllAsync(new LocationFilter { HasStock = true, CanReceiveEggs = true }, new[] { nameof(Location.Parent) })).ToList().Where(l => l.ParentId != buildingId);
+                var locations = (await _locationService.GetAllAsync(new LocationFilter { HasStock = true, CanReceiveEggs = true }, new[] { nameof(Location.Parent) })).ToList().Where(l => l.ParentId != buildingId);
 
-            var selectedDestinationLocationId = SelectedDestinationLocation?.Id;
+                if (version != _destinationRefreshVersion) { return; }
 
-            SelectedDestinationLocation = null;
-            DestinationLocations.Clear();
-            foreach (var location in locations)
-            {
-                DestinationLocations.Add(location);
-            }
-            if (selectedDestinationLocationId is not null)
-            {
-                SelectedDestinationLocation = DestinationLocations.FirstOrDefault(w => w.Id == selectedDestinationLocationId);
-            }
+                var selectedDestinationLocationId = SelectedDestinationLocation?.Id;
+
+                SelectedDestinationLocation = null;
+                DestinationLocations.Clear();
+                foreach (var location in locations)
+                {
+                    DestinationLocations.Add(location);
+                }
+                if (selectedDestinationLocationId is not null)
+                {
+                    SelectedDestinationLocation = DestinationLocations.FirstOrDefault(w => w.Id == selectedDestinationLocationId);
+                }
 
 
-            if (SelectedDestinationLocation is null)
-            {
-                SelectedDestinationLocation = DestinationLocations.FirstOrDefault();
-            }
+                if (SelectedDestinationLocation is null)
+                {
+                    SelectedDestinationLocation = DestinationLocations.FirstOrDefault();
+                }
 
-        });
+            });
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Erro - EggTransportViewModel.RefreshDestinationLocations");
+            _messageDialogService.Show(ex.Message, "Erro - EggTransportViewModel.RefreshDestinationLocations");
+        }
     }
     protected async Task RefreshAvailableHandlingUnits()
     {
-        await _uiThreadHelper.RunOnUIThreadAsync(async () =>
+        var version = ++_refreshVersion;
+
+        try
         {
-
-            if (SelectedOriginLocation is null)
+            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
             {
+
+                if (SelectedOriginLocation is null)
+                {
+                    AvailableHandlingUnits.Clear();
+                    return;
+                }
+
+                var handlingUnits = await _inventoryService.GetHandlingUnitsInLocationAsync(
+                    SelectedOriginLocation.Id!.Value,
+                    _rawEggProductType!.Id,
+                    null);
+
+                if (version != _refreshVersion) { return; }
+
+                var selectedAvailableHandlingUnitId = SelectedAvailableHandlingUnit?.Id;
+
                 AvailableHandlingUnits.Clear();
-                return;
-            }
+                foreach (var handlingUnit in handlingUnits)
+                {
+                    AvailableHandlingUnits.Add(handlingUnit);
+                }
 
-            var handlingUnits = await _inventoryService.GetHandlingUnitsInLocationAsync(
-                SelectedOriginLocation.Id!.Value,
-                _rawEggProductType!.Id,
-                null);
+                if (selectedAvailableHandlingUnitId is not null)
+                {
+                    SelectedAvailableHandlingUnit = AvailableHandlingUnits.FirstOrDefault(l => l.Id == selectedAvailableHandlingUnitId);
+                }
 
-            var selectedAvailableHandlingUnitId = SelectedAvailableHandlingUnit?.Id;
+                SelectAllCommand.NotifyCanExecuteChanged();
 
-            AvailableHandlingUnits.Clear();
-            foreach (var handlingUnit in handlingUnits)
-            {
-                AvailableHandlingUnits.Add(handlingUnit);
-            }
-
-            if (selectedAvailableHandlingUnitId is not null)
-            {
-                SelectedAvailableHandlingUnit = AvailableHandlingUnits.FirstOrDefault(l => l.Id == selectedAvailableHandlingUnitId);
-            }
-
-            SelectAllCommand.NotifyCanExecuteChanged();
-
-        });
+            });
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Erro - EggTransportViewModel.RefreshAvailableHandlingUnits");
+            _messageDialogService.Show(ex.Message, "Erro - EggTransportViewModel.RefreshAvailableHandlingUnits");
+        }
     }
     protected async Task RefreshSelectedLines()
     {
@@ -671,6 +709,12 @@ public partial class EggTransportViewModel : ObservableObject
             _messageDialogService.Show("Viatura vazia ou inválida", "Erro validação");
             return false;
         }
+
+        if (SelectedDate is null || SelectedTime is null)
+        {
+            _messageDialogService.Show("Data ou hora vazia ou inválida", "Erro validação");
+            return false;
+        }
         if (SelectedHandlingUnits.Count == 0)
         {
             _messageDialogService.Show("Sem items selecionados", "Erro validação");
@@ -792,7 +836,7 @@ public partial class EggTransportViewModel : ObservableObject
         List<DocumentLine> documentLines = new();
         List<PackagingMaterialAllocation> packaginMaterialAllocations  = new();
         
-        foreach (var line in SelectedHandlingUnits)
+        foreach (var line in SelectedHandlingUnits.ToList())
         {
             var stockLevels = await _inventoryService.GetRawStockLevelsAsync(
                 new InventoryFilter
@@ -804,6 +848,7 @@ public partial class EggTransportViewModel : ObservableObject
 
             foreach (var item in await GenerateDocumentLines(stockLevelsProduct))
             {
+                item.LineNumber = documentLines.Count + 1;
                 documentLines.Add(item);
             }
 

@@ -339,7 +339,8 @@ public partial class EggReceiptViewModel : ObservableObject
             DocumentTypeId = _documentType!.Id,
             DocumentStatusId = _closedDocumentStatus!.Id,
             SeriesId = _series!.Id,
-            Date = DateTime.Now,
+            Date = Date,
+            SupplierDocumentReference = SupplierDocumentReference,
             SupplierId = SelectedSupplier?.Id,
             DestinationLocationId = SelectedLocation!.Id,
         };
@@ -362,7 +363,7 @@ public partial class EggReceiptViewModel : ObservableObject
         }
 
         document = await _documentService.SaveDocumentAsync(document);
-        _messageDialogService.Show("Sucesso", "Documento criado");
+        _messageDialogService.Show("Documento criado", "Sucesso");
     }
 
     #endregion

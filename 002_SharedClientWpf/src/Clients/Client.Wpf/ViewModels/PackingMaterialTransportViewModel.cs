@@ -328,7 +328,7 @@ namespace Shared.Client.Wpf.ViewModels
             // call the api
             entity = await _documentService.SaveDocumentAsync(entity);
 
-            _messageDialogService.Show("Sucesso", "Documento criado", MessageDialogButton.Ok, MessageDialogIcon.None);
+            _messageDialogService.Show("Documento criado", "Sucesso", MessageDialogButton.Ok, MessageDialogIcon.None);
 
 
         }

@@ -50,6 +50,10 @@ public partial class InternalMovementViewModel : ObservableObject
     private DocumentType? _msDocumentType = null!;
     private DocumentStatus? _closedDocumentStatus = null!;
 
+    private bool _restoringOriginLocation;
+    private int _refreshVersion;
+    private int _destinationRefreshVersion;
+
     // Form Fields
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(SaveCommand))]
@@ -271,6 +275,7 @@ public partial class InternalMovementViewModel : ObservableObject
                 {
                     selectedOriginLocationId = SelectedOriginLocation.Id;
                 }
+                _restoringOriginLocation = true;
                 OriginLocations.Clear();
                 foreach (var location in originLocations!)
                 {
@@ -281,10 +286,16 @@ public partial class InternalMovementViewModel : ObservableObject
                 {
                     SelectedOriginLocation = OriginLocations.FirstOrDefault(p => p.Id == selectedOriginLocationId);
                 }
+                _restoringOriginLocation = false;
+                if (SelectedOriginLocation?.Id != selectedOriginLocationId)
+                {
+                    OnSelectedOriginLocationChanged(null, SelectedOriginLocation);
+                }
                 tcs.SetResult(true);
             }
             catch (Exception ex)
             {
+                _restoringOriginLocation = false;
                 tcs.SetException(ex);
             }
         });
@@ -293,99 +304,127 @@ public partial class InternalMovementViewModel : ObservableObject
 
     protected async Task RefreshDestinationLocations()
     {
-        DestinationLocations.Clear();
-        if (SelectedOriginLocation is null)
-            return;
-        var buildingId = SelectedOriginLocation.ParentId ?? SelectedOriginLocation.Id;
+        try
+        {
+            var version = ++_destinationRefreshVersion;
+            DestinationLocations.Clear();
+            if (SelectedOriginLocation is null)
+                return;
+            var buildingId = SelectedOriginLocation.ParentId ?? SelectedOriginLocation.Id;
 
-        var allLocations = await _locationService.GetAllAsync(new LocationFilter
-        {
-            HasStock = true
-        });
-        var destinationLocations = allLocations.Where(l => l.ParentId is null || l.ParentId != buildingId).ToList();
-        var tcs = new TaskCompletionSource<bool>();
-        System.Windows.Application.Current.Dispatcher.Invoke(() =>
-        {
-            try
+            var allLocations = await _locationService.GetAllAsync(new LocationFilter
             {
-                Guid? selectedDestinationLocationId = null;
-                if (SelectedDestinationLocation is not null)
-                {
-                    selectedDestinationLocationId = SelectedDestinationLocation.Id;
-                }
-                SelectedDestinationLocation = null;
-                DestinationLocations.Clear();
-                foreach (var location in destinationLocations!)
-                {
-                    DestinationLocations.Add(location);
-                }
-                if (selectedDestinationLocationId is not null)
-                {
-                    SelectedDestinationLocation = DestinationLocations.FirstOrDefault(
-                        w => w.Id == selectedDestinationLocationId);
-                }
-                if (SelectedDestinationLocation is null)
-                {
-                    SelectedDestinationLocation = DestinationLocations.FirstOrDefault();
-                }
-                tcs.SetResult(true);
-            }
-            catch (Exception ex)
+                HasStock = true
+            });
+            if (version != _destinationRefreshVersion)
+                return;
+            var destinationLocations = allLocations.Where(l => l.ParentId is null || l.ParentId != buildingId).ToList();
+            var tcs = new TaskCompletionSource<bool>();
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                tcs.SetException(ex);
-            }
-        });
-        await tcs.Task;
+                try
+                {
+                    Guid? selectedDestinationLocationId = null;
+                    if (SelectedDestinationLocation is not null)
+                    {
+                        selectedDestinationLocationId = SelectedDestinationLocation.Id;
+                    }
+                    SelectedDestinationLocation = null;
+                    DestinationLocations.Clear();
+                    foreach (var location in destinationLocations!)
+                    {
+                        DestinationLocations.Add(location);
+                    }
+                    if (selectedDestinationLocationId is not null)
+                    {
+                        SelectedDestinationLocation = DestinationLocations.FirstOrDefault(
+                            w => w.Id == selectedDestinationLocationId);
+                    }
+                    if (SelectedDestinationLocation is null)
+                    {
+                        SelectedDestinationLocation = DestinationLocations.FirstOrDefault();
+                    }
+                    tcs.SetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
+            });
+            await tcs.Task;
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(
+                ex.Message,
+                "Erro - InternalMovementViewModel.RefreshDestinationLocations",
+                MessageDialogButton.OK,
+                MessageDialogIcon.Error);
+        }
     }
 
     protected async Task RefreshAvailableLines()
     {
-        if (SelectedOriginLocation is null)
+        try
         {
+            var version = ++_refreshVersion;
+            if (SelectedOriginLocation is null)
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                {
+                    AvailableLines.Clear();
+                });
+                return;
+            }
+            var originLocationId = SelectedOriginLocation.Id;
+            var allDocumentLines = await _documentLineService.GetAllAsync([
+                nameof(DocumentLine.Product),
+                nameof(DocumentLine.UOM),
+                nameof(DocumentLine.DocumentLineAllocations),
+                $"{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.DestinationHandlingUnit)}"
+            ]);
+            if (version != _refreshVersion)
+                return;
+            var movedDocumentLineIds = allDocumentLines.Where(l => l.OriginDocumentLineId.HasValue).Select(l => l.OriginDocumentLineId).ToHashSet();
+            List<DocumentLine> documentLines = allDocumentLines
+                .Where(l => (l.DocumentLineAllocations ?? []).Any(dla => dla.DestinationLocationId == originLocationId) && !movedDocumentLineIds.Contains(l.Id))
+                .ToList();
+            var tcs = new TaskCompletionSource<bool>();
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                AvailableLines.Clear();
+                try
+                {
+                    Guid? selectedAvailableLineId = null;
+                    if (SelectedAvailableLine is not null)
+                    {
+                        selectedAvailableLineId = SelectedAvailableLine.Id;
+                    }
+                    AvailableLines.Clear();
+                    foreach (var line in documentLines!)
+                    {
+                        AvailableLines.Add(line);
+                    }
+                    if (selectedAvailableLineId is not null)
+                    {
+                        SelectedAvailableLine = AvailableLines.FirstOrDefault(l => l.Id == selectedAvailableLineId);
+                    }
+                    tcs.SetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
             });
-            return;
+            await tcs.Task;
         }
-        var originLocationId = SelectedOriginLocation.Id;
-        var allDocumentLines = await _documentLineService.GetAllAsync([
-            nameof(DocumentLine.Product),
-            nameof(DocumentLine.UOM),
-            nameof(DocumentLine.DocumentLineAllocations),
-            $"{nameof(DocumentLine.DocumentLineAllocations)}.{nameof(DocumentLineAllocation.DestinationHandlingUnit)}"
-        ]);
-        var movedDocumentLineIds = allDocumentLines.Where(l => l.OriginDocumentLineId.HasValue).Select(l => l.OriginDocumentLineId).ToHashSet();
-        List<DocumentLine> documentLines = allDocumentLines
-            .Where(l => (l.DocumentLineAllocations ?? []).Any(dla => dla.DestinationLocationId == originLocationId) && !movedDocumentLineIds.Contains(l.Id))
-            .ToList();
-        var tcs = new TaskCompletionSource<bool>();
-        System.Windows.Application.Current.Dispatcher.Invoke(() =>
+        catch (Exception ex)
         {
-            try
-            {
-                Guid? selectedAvailableLineId = null;
-                if (SelectedAvailableLine is not null)
-                {
-                    selectedAvailableLineId = SelectedAvailableLine.Id;
-                }
-                AvailableLines.Clear();
-                foreach (var line in documentLines!)
-                {
-                    AvailableLines.Add(line);
-                }
-                if (selectedAvailableLineId is not null)
-                {
-                    SelectedAvailableLine = AvailableLines.FirstOrDefault(l => l.Id == selectedAvailableLineId);
-                }
-                tcs.SetResult(true);
-            }
-            catch (Exception ex)
-            {
-                tcs.SetException(ex);
-            }
-        });
-        await tcs.Task;
+            _messageDialogService.Show(
+                ex.Message,
+                "Erro - InternalMovementViewModel.RefreshAvailableLines",
+                MessageDialogButton.OK,
+                MessageDialogIcon.Error);
+        }
     }
 
     protected async Task RefreshSelectedLines()
@@ -469,6 +508,11 @@ public partial class InternalMovementViewModel : ObservableObject
             _messageDialogService.Show("Sem Items selecionados", "Erro validação", MessageDialogButton.OK, MessageDialogIcon.Error);
             return false;
         }
+        if (SelectedDate is null || SelectedTime is null)
+        {
+            _messageDialogService.Show("Data ou hora vazia ou inválida", "Erro validação", MessageDialogButton.OK, MessageDialogIcon.Error);
+            return false;
+        }
         return true;
     }
 
@@ -488,8 +532,8 @@ public partial class InternalMovementViewModel : ObservableObject
             DestinationLocationId = SelectedDestinationLocation!.Id,
             OriginLocationId = SelectedOriginLocation!.Id,
             DocumentLines = [..
-                SelectedLines.Select( documentLine => new DocumentLine {
-                    LineNumber = 1,
+                SelectedLines.Select( (documentLine, index) => new DocumentLine {
+                    LineNumber = index + 1,
                     OriginDocumentLineId = documentLine.Id,
                     ProductId = documentLine.ProductId,
                     UOMId = documentLine.UOMId,
@@ -500,7 +544,7 @@ public partial class InternalMovementViewModel : ObservableObject
         };
         document = await _documentService.SaveDocumentAsync(document);
         SelectedLines.Clear();
-        _messageDialogService.Show("Sucesso", "Documento criado", MessageDialogButton.OK, MessageDialogIcon.Information);
+        _messageDialogService.Show("Documento criado", "Sucesso", MessageDialogButton.OK, MessageDialogIcon.Information);
     }
 
 
@@ -515,6 +559,8 @@ public partial class InternalMovementViewModel : ObservableObject
 
     partial void OnSelectedOriginLocationChanged(Location? oldValue, Location? newValue)
     {
+        if (_restoringOriginLocation)
+            return;
         SelectedLines.Clear();
         RefreshAvailableLines();
         RefreshDestinationLocations();
