@@ -80,62 +80,69 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
         InitializeComponent();
         DataContext = this;
 
+        Closed += (_, _) => ProductionRunSupplyModel.PropertyChanged -= ProductionRunSupplyModel_PropertyChanged;
         InitializeAsync();
     }
 
     private async Task InitializeAsync()
     {
-        _lotTypes = await _lotTypeService.GetAllAsync();
-        _documentTypes = await _documentTypeService.GetAllAsync();
-
-        List<InfeedType> inf = InfeedType.List();
-
-        if (_eggGrader.HasAccumulator)
+        try
         {
-            InfeedTypes = inf;
-        }
-        else
-        {
-            InfeedTypes = inf.Where(x => x.Code == InfeedTypeCode.Loader).ToList();
-        }
+            _lotTypes = await _lotTypeService.GetAllAsync();
+            _documentTypes = await _documentTypeService.GetAllAsync();
 
+            List<InfeedType> inf = InfeedType.List();
 
-
-        for (int i = 1; i <= _eggGrader.NumTracks; i += 2)
-        {
-            int trackA = i;
-            int trackB = i + 1;
-
-            // Se o segundo elemento existe e é válido, cria o grupo com os dois elementos
-            if (trackB <= _eggGrader.NumTracks)
+            if (_eggGrader.HasAccumulator)
             {
-                ZoneGroups.Add(new(new ZoneGroupViewModel([trackA, trackB])));
+                InfeedTypes = inf;
             }
-            else // Caso contrário, cria o grupo com apenas um elemento
+            else
             {
-                ZoneGroups.Add(new(new ZoneGroupViewModel([trackA])));
+                InfeedTypes = inf.Where(x => x.Code == InfeedTypeCode.Loader).ToList();
             }
-        }
 
-        // Update IsSelected based on the selectedzones
-        foreach (var zoneGroup in ZoneGroups)
-        {
-            bool isSelected = false;
 
-            foreach (int zg in zoneGroup.Item.ZoneGroups)
+
+            for (int i = 1; i <= _eggGrader.NumTracks; i += 2)
             {
-                if (ProductionRunSupplyModel.Tracks.Contains(zg))
+                int trackA = i;
+                int trackB = i + 1;
+
+                // Se o segundo elemento existe e é válido, cria o grupo com os dois elementos
+                if (trackB <= _eggGrader.NumTracks)
                 {
-                    isSelected = true;
-                    break;
+                    ZoneGroups.Add(new(new ZoneGroupViewModel([trackA, trackB])));
+                }
+                else // Caso contrário, cria o grupo com apenas um elemento
+                {
+                    ZoneGroups.Add(new(new ZoneGroupViewModel([trackA])));
                 }
             }
 
-            zoneGroup.IsSelected = isSelected;
+            // Update IsSelected based on the selectedzones
+            foreach (var zoneGroup in ZoneGroups)
+            {
+                bool isSelected = false;
+
+                foreach (int zg in zoneGroup.Item.ZoneGroups)
+                {
+                    if (ProductionRunSupplyModel.Tracks.Contains(zg))
+                    {
+                        isSelected = true;
+                        break;
+                    }
+                }
+
+                zoneGroup.IsSelected = isSelected;
+            }
+
+            ProductionRunSupplyModel.PropertyChanged += ProductionRunSupplyModel_PropertyChanged;
         }
-
-        ProductionRunSupplyModel.PropertyChanged += ProductionRunSupplyModel_PropertyChanged;
-
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - ProductionSupplyDetailDialog.InitializeAsync");
+        }
     }
 
     private void ProductionRunSupplyModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)

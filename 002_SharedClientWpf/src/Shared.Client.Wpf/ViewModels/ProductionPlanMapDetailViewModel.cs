@@ -43,8 +43,15 @@ public partial class ProductionPlanMapDetailViewModel : ObservableObject
     
     private async Task LoadDataAsync()
     {
-        await RefreshDataAsync();
-        await RefreshItemsAsync();
+        try
+        {
+            await RefreshDataAsync();
+            await RefreshItemsAsync();
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - ProductionPlanMapDetailViewModel.LoadDataAsync");
+        }
     }
     
     private async Task RefreshDataAsync()

@@ -50,6 +50,7 @@ public partial class ProductionPlanMapViewModel : ObservableObject
     private readonly IInventoryService _inventoryService;
     private readonly IMessageDialogService _messageDialogService;
     private readonly IUIThreadHelper _uiThreadHelper;
+    private int _refreshVersion;
     [ObservableProperty]
     public System.Collections.ObjectModel.ObservableCollection<EggProductionSystem> eggProductionSystems = [];
     [ObservableProperty]
@@ -81,8 +82,15 @@ public partial class ProductionPlanMapViewModel : ObservableObject
 
     async Task LoadDataAsync()
     {
-        await RefreshDataAsync();
-        await RefreshDocumentsAsync();
+        try
+        {
+            await RefreshDataAsync();
+            await RefreshDocumentsAsync();
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - ProductionPlanMapViewModel.LoadDataAsync");
+        }
     }
 
     async Task RefreshDataAsync()
@@ -206,25 +214,34 @@ public partial class ProductionPlanMapViewModel : ObservableObject
 
     async Task RefreshDocumentsAsync()
     {
-        var items = await GetItems();
-
-        _uiThreadHelper.RunOnUIThread(() =>
+        try
         {
-            Items.Clear();
-            foreach (var item in items)
+            var version = ++_refreshVersion;
+            var items = await GetItems();
+            if (version != _refreshVersion) return;
+
+            _uiThreadHelper.RunOnUIThread(() =>
             {
-                Items.Add(item);
-            }
-            var view = CollectionViewSource.GetDefaultView(Items);
-            using (view.DeferRefresh())
-            {
-                view.GroupDescriptions.Clear();
-                view.SortDescriptions.Clear();
-                view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(ProductionPlanItem.PromisedDeliveryDate)));
-                view.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(ProductionPlanItem.PromisedDeliveryDate), System.ComponentModel.ListSortDirection.Ascending));
-                view.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(ProductionPlanItem.ProductName), System.ComponentModel.ListSortDirection.Ascending));
-            }
-        });
+                Items.Clear();
+                foreach (var item in items)
+                {
+                    Items.Add(item);
+                }
+                var view = CollectionViewSource.GetDefaultView(Items);
+                using (view.DeferRefresh())
+                {
+                    view.GroupDescriptions.Clear();
+                    view.SortDescriptions.Clear();
+                    view.GroupDescriptions.Add(new PropertyGroupDescription(nameof(ProductionPlanItem.PromisedDeliveryDate)));
+                    view.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(ProductionPlanItem.PromisedDeliveryDate), System.ComponentModel.ListSortDirection.Ascending));
+                    view.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(ProductionPlanItem.ProductName), System.ComponentModel.ListSortDirection.Ascending));
+                }
+            });
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - ProductionPlanMapViewModel.RefreshDocumentsAsync");
+        }
     }
 
     [RelayCommand]

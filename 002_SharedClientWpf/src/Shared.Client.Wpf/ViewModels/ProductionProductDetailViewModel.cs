@@ -157,7 +157,7 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
             ProductionRunProductModel.BOM = ProductionRunProductModel.Product?.BOMs?.FirstOrDefault();
             ProductionRunProductModel.ProductPackaging = ProductionRunProductModel.Product?.ProductPackagings?.FirstOrDefault();
 
-            if (_supplyChannels.Count > 1) {
+            if (_supplyChannels.Count > 1 && ProductionRunProductModel.Product is not null) {
                 SupplyChannel? supplyChannel = _supplyChannels.FirstOrDefault(x =>
                     x.ProductionRunSupply.EggProductionSystem.Id == ProductionRunProductModel.Product.EggProductionSystemId);
                 if (supplyChannel is not null)
@@ -204,6 +204,11 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
             return;
 
         Product product = dialog.Result;
+        if (product.Id != ProductionRunProductModel.Product?.Id && _excludedProductIds.Contains(product.Id!.Value)) {
+            _messageDialogService.Show("Produto já existe na produção", "Erro validação",
+                MessageDialogButton.OK, MessageDialogIcon.Error);
+            return;
+        }
         ProductionRunProductModel.Product = product;
     }
 
@@ -247,7 +252,7 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
     private void Save() => _Save();
 
     private bool CanSave() {
-        if (!ProductionRunProductModel.IsChanged) return false;
+        if (!ProductionRunProductModel.IsChanged && !LanesChanged) return false;
         return true;
     }
 }

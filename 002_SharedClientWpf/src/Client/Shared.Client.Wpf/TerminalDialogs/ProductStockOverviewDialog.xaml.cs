@@ -17,6 +17,7 @@ public partial class ProductStockOverviewDialog : TerminalDialog
 
         // Subscribe to RequestClose event to properly close dialog
         viewModel.RequestClose += ViewModel_RequestClose;
+        Closed += (_, _) => viewModel.Dispose();
     }
 
     private void ViewModel_RequestClose(bool hasResult, AggregatedStockLevel result)

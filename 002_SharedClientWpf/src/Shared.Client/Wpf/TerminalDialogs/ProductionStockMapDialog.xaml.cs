@@ -17,6 +17,7 @@ namespace Shared.Client.Wpf.TerminalDialogs
             DataContext = viewModel;
 
             viewModel.RequestClose += ViewModel_RequestClose;
+            Closed += (_, _) => viewModel.Dispose();
         }
 
         private void ViewModel_RequestClose(bool hasResult, ProductionStockMapItem result)

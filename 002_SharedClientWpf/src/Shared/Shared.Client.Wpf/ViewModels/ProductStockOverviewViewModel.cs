@@ -14,7 +14,7 @@ using Shared.Events.Interfaces;
 using Shared.Interfaces;
 using Shared.Ui.Interfaces;
 
-public partial class ProductStockOverviewViewModel : ObservableObject
+public partial class ProductStockOverviewViewModel : ObservableObject, IDisposable
 {
     private readonly IDocumentService _documentService;
     private readonly IDocumentTypeService _documentTypeService;
@@ -27,6 +27,7 @@ public partial class ProductStockOverviewViewModel : ObservableObject
     private readonly ISupplierService _supplierService;
     private readonly IUIThreadHelper _uiThreadHelper;
     private readonly IUOMService _uomService;
+    private readonly IDisposable _documentChangedHandler;
 
     private List<DocumentType> _documentTypes = [];
     private List<LotType> _lotTypes = [];
@@ -84,7 +85,7 @@ public partial class ProductStockOverviewViewModel : ObservableObject
         _uomService =
             ServiceLocator.GetRequiredService<IUOMService>();
 
-        _entityEventStore.RegisterHandler<EntityChangedEvent<Document>>(
+        _documentChangedHandler = _entityEventStore.RegisterHandler<EntityChangedEvent<Document>>(
             (_) => RefreshItemsAsync());
 
         IsSelection = isSelection;
@@ -105,12 +106,19 @@ public partial class ProductStockOverviewViewModel : ObservableObject
 
     private async Task LoadDataAsync()
     {
-        _lotTypes = await _lotTypeService.GetAllAsync();
-        _documentTypes = await _documentTypeService.GetAllAsync();
+        try
+        {
+            _lotTypes = await _lotTypeService.GetAllAsync();
+            _documentTypes = await _documentTypeService.GetAllAsync();
 
-        await RefreshDataAsync();
+            await RefreshDataAsync();
 
-        await RefreshItemsAsync();
+            await RefreshItemsAsync();
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - ProductStockOverviewViewModel.LoadDataAsync");
+        }
     }
 
     private async Task RefreshDataAsync()
@@ -180,19 +188,26 @@ public partial class ProductStockOverviewViewModel : ObservableObject
 
     private async Task RefreshItemsAsync()
     {
-        var items = await GetItems();
-
-        _uiThreadHelper.RunOnUIThread(() =>
+        try
         {
-            Items.Clear();
+            var items = await GetItems();
 
-            foreach (var item in items)
+            _uiThreadHelper.RunOnUIThread(() =>
             {
-                Items.Add(item);
-            }
+                Items.Clear();
 
-            ItemsView.Refresh();
-        });
+                foreach (var item in items)
+                {
+                    Items.Add(item);
+                }
+
+                ItemsView.Refresh();
+            });
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - ProductStockOverviewViewModel.RefreshItemsAsync");
+        }
     }
 
     partial void OnSelectedEggProductionSystemChanged(EggProductionSystem? value)
@@ -225,6 +240,11 @@ public partial class ProductStockOverviewViewModel : ObservableObject
             return false;
 
         return true;
+    }
+
+    public void Dispose()
+    {
+        _documentChangedHandler.Dispose();
     }
 }
 

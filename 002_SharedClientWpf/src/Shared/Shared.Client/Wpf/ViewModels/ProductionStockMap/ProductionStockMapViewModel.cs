@@ -17,7 +17,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace Shared.Client.Wpf.ViewModels
 {
-    public partial class ProductionStockMapViewModel : ObservableObject
+    public partial class ProductionStockMapViewModel : ObservableObject, IDisposable
     {
         #region Services
 
@@ -32,6 +32,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly ISupplierService _supplierService;
         private readonly IUIThreadHelper _uiThreadHelper;
         private readonly IUOMService _uomService;
+        private readonly IDisposable _documentChangedHandler;
 
         #endregion
 
@@ -74,6 +75,8 @@ namespace Shared.Client.Wpf.ViewModels
 
         private List<DocumentType> _documentTypes = [];
         private List<LotType> _lotTypes = [];
+        private bool _isInitialized;
+        private int _refreshVersion;
 
         public ObservableCollection<ProductionStockMapItem> Items { get; } = [];
 
@@ -104,7 +107,7 @@ namespace Shared.Client.Wpf.ViewModels
             _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
             _uomService = ServiceLocator.GetRequiredService<IUOMService>();
 
-            _entityEventStore.RegisterHandler<EntityChangedEvent<Document>>(evt =>
+            _documentChangedHandler = _entityEventStore.RegisterHandler<EntityChangedEvent<Document>>(evt =>
                {
                    _ = RefreshItemsAsync();
                });
@@ -120,11 +123,19 @@ namespace Shared.Client.Wpf.ViewModels
 
         private async Task LoadDataAsync()
         {
-            _lotTypes = await _lotTypeService.GetAllAsync();
-            _documentTypes = await _documentTypeService.GetAllAsync();
+            try
+            {
+                _lotTypes = await _lotTypeService.GetAllAsync();
+                _documentTypes = await _documentTypeService.GetAllAsync();
+                _isInitialized = true;
 
-            await RefreshDataAsync();
-            await RefreshItemsAsync();
+                await RefreshDataAsync();
+                await RefreshItemsAsync();
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - ProductionStockMapViewModel.LoadDataAsync");
+            }
         }
 
         private async Task RefreshDataAsync()
@@ -297,16 +308,27 @@ namespace Shared.Client.Wpf.ViewModels
 
         private async Task RefreshItemsAsync()
         {
-            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
-            {
-                List<ProductionStockMapItem> items = await GetItems();
+            if (!_isInitialized) { return; }
 
-                Items.Clear();
-                foreach (ProductionStockMapItem item in items)
+            try
+            {
+                int version = ++_refreshVersion;
+                await _uiThreadHelper.RunOnUIThreadAsync(async () =>
                 {
-                    Items.Add(item);
-                }
-            });
+                    List<ProductionStockMapItem> items = await GetItems();
+                    if (version != _refreshVersion) { return; }
+
+                    Items.Clear();
+                    foreach (ProductionStockMapItem item in items)
+                    {
+                        Items.Add(item);
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - ProductionStockMapViewModel.RefreshItemsAsync");
+            }
         }
 
         #endregion
@@ -393,5 +415,10 @@ namespace Shared.Client.Wpf.ViewModels
         }
 
         #endregion
+
+        public void Dispose()
+        {
+            _documentChangedHandler.Dispose();
+        }
     }
 }
