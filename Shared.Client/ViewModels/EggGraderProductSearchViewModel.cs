@@ -10,11 +10,13 @@ using System.Collections.ObjectModel;
 
 namespace Shared.Client.ViewModels;
 
-public partial class EggGraderProductSearchViewModel : ObservableObject
+public partial class EggGraderProductSearchViewModel : ObservableObject, IDisposable
 {
     private readonly IEggGraderProductService _eggGraderProductService;
     private readonly IEntityEventStore _entityEventStore;
     private readonly IUIThreadHelper _uiThreadHelper;
+    private readonly IMessageDialogService _messageDialogService;
+    private readonly IDisposable _eggGraderProductChangedHandler;
     private readonly string[] _includes;
 
     public event Action<bool, EggGraderProduct?>? RequestClose;
@@ -28,32 +30,40 @@ public partial class EggGraderProductSearchViewModel : ObservableObject
         _eggGraderProductService = ServiceLocator.GetRequiredService<IEggGraderProductService>();
         _entityEventStore = ServiceLocator.GetRequiredService<IEntityEventStore>();
         _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
+        _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
 
         _includes = includes ?? [];
 
-        _entityEventStore.RegisterHandler<EntityChangedEvent<EggGraderProduct>>(_ => RefreshItemsAsync());
+        _eggGraderProductChangedHandler = _entityEventStore.RegisterHandler<EntityChangedEvent<EggGraderProduct>>(_ => RefreshItemsAsync());
 
         _ = RefreshItemsAsync();
     }
 
     private async Task RefreshItemsAsync()
     {
-        var items = await _eggGraderProductService.GetAllAsync(_includes);
-
-        await _uiThreadHelper.RunOnUIThreadAsync(() =>
+        try
         {
-            var selectedItemId = SelectedItem?.Id;
-            Items.Clear();
+            var items = await _eggGraderProductService.GetAllAsync(_includes);
 
-            foreach (var item in items)
+            await _uiThreadHelper.RunOnUIThreadAsync(() =>
             {
-                Items.Add(item);
-            }
+                var selectedItemId = SelectedItem?.Id;
+                Items.Clear();
 
-            SelectedItem = selectedItemId is null
-                ? null
-                : Items.FirstOrDefault(i => i.Id == selectedItemId);
-        });
+                foreach (var item in items)
+                {
+                    Items.Add(item);
+                }
+
+                SelectedItem = selectedItemId is null
+                    ? null
+                    : Items.FirstOrDefault(i => i.Id == selectedItemId);
+            });
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - EggGraderProductSearchViewModel.RefreshItemsAsync");
+        }
     }
 
     [RelayCommand]
@@ -83,5 +93,10 @@ public partial class EggGraderProductSearchViewModel : ObservableObject
     public void GridDoubleClick()
     {
         Confirm();
+    }
+
+    public void Dispose()
+    {
+        _eggGraderProductChangedHandler.Dispose();
     }
 }

@@ -17,6 +17,7 @@ public abstract partial class ReprintViewModelBase : ObservableObject
     private readonly IDocumentService _documentService;
     private readonly IMessageDialogService _messageDialogService;
     private readonly IUIThreadHelper _uiThreadHelper;
+    private int _refreshVersion;
 
     protected readonly DocumentPrintingService _documentPrintingService;
     protected readonly DocumentType _documentType;
@@ -77,6 +78,7 @@ public abstract partial class ReprintViewModelBase : ObservableObject
 
     private async Task RefreshDocumentsAsync()
     {
+        var version = ++_refreshVersion;
         try
         {
             var documents = await _documentService.GetAllAsync(
@@ -86,6 +88,7 @@ public abstract partial class ReprintViewModelBase : ObservableObject
                     Date = Date.Date,
                 },
                 DocumentIncludes);
+            if (version != _refreshVersion) return;
 
             var locationId = SelectedLocation?.Id;
 

@@ -24,7 +24,7 @@ public class TerminalDialog : Window
     protected override void OnPreviewTextInput(TextCompositionEventArgs e)
     {
         base.OnPreviewTextInput(e);
-        if (DataContext is ITextInputHandler && Keyboard.FocusedElement is not TextBoxBase)
+        if (DataContext is ITextInputHandler && Keyboard.FocusedElement is not TextBoxBase && e.Text != "\r")
             _scannedText.Append(e.Text);
     }
 

@@ -16,6 +16,7 @@ public partial class CustomerSearchDialog : TerminalDialog
         var viewModel = new CustomerSearchViewModel(filter, includes, showHasPendingOrdersFilter);
         DataContext = viewModel;
         viewModel.RequestClose += (hasResult, result) => ViewModel_RequestClose(hasResult, result);
+        Closed += (_, _) => viewModel.Dispose();
 
         InitializeComponent();
     }

@@ -15,6 +15,7 @@ public partial class EggGraderProductSearchDialog : TerminalDialog
         var viewModel = new EggGraderProductSearchViewModel(includes);
         DataContext = viewModel;
         viewModel.RequestClose += (hasResult, result) => ViewModel_RequestClose(hasResult, result);
+        Closed += (_, _) => viewModel.Dispose();
 
         InitializeComponent();
     }

@@ -25,6 +25,7 @@ namespace Shared.Client.Wpf.TerminalDialogs
         private readonly IEntityEventStore _entityEventStore;
         private readonly IInventoryService _inventoryService;
         private readonly IUIThreadHelper _uiThreadHelper;
+        private readonly IMessageDialogService _messageDialogService;
         public Product Result;
 
         private Common.Filters.ProductFilter _productFilter;
@@ -65,6 +66,7 @@ namespace Shared.Client.Wpf.TerminalDialogs
             _entityEventStore = ServiceLocator.GetRequiredService<IEntityEventStore>();
             _inventoryService = ServiceLocator.GetRequiredService<IInventoryService>();
             _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
+            _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
 
             _productFilter = productFilter;
             _includes = includes;
@@ -73,38 +75,46 @@ namespace Shared.Client.Wpf.TerminalDialogs
 
             InitializeComponent();
 
-            _entityEventStore.RegisterHandler<EntityChangedEvent<Product>>(evt => RefreshDataAsync());
+            var productChangedHandler = _entityEventStore.RegisterHandler<EntityChangedEvent<Product>>(evt => RefreshDataAsync());
+            Closed += (_, _) => productChangedHandler.Dispose();
 
             RefreshDataAsync();
         }
 
         private async Task RefreshDataAsync()
         {
-            var filter = _productFilter?.GetClone() ?? new Common.Filters.ProductFilter();
-            filter.HasStock = HasStock ? true : null;
-            var includes = new[] { "UOM", "EggProductionSystem" }.Union(_includes ?? []).ToArray();
-            var paginatedResults = await _productService.GetPaginatedAsync(CurrentPage, PageSize, SearchQuery, filter, includes);
-            var productIds = paginatedResults.Items.Select(p => p.Id.Value).ToList();
-            var inventoryFilter = new InventoryFilter();
-            var productStocks = await _inventoryService.GetCurrentStockForProductsAsync(productIds, inventoryFilter);
-            _uiThreadHelper.RunOnUIThread(() =>
+            try
             {
-                Items.Clear();
-                CurrentPage = paginatedResults.CurrentPage;
-                TotalPages = paginatedResults.TotalPages;
-
-                foreach (var item in paginatedResults.Items)
+                var filter = _productFilter?.GetClone() ?? new Common.Filters.ProductFilter();
+                filter.HasStock = HasStock ? true : null;
+                var includes = new[] { "UOM", "EggProductionSystem" }.Union(_includes ?? []).ToArray();
+                var paginatedResults = await _productService.GetPaginatedAsync(CurrentPage, PageSize, SearchQuery, filter, includes);
+                var productIds = paginatedResults.Items.Select(p => p.Id.Value).ToList();
+                var inventoryFilter = new InventoryFilter();
+                var productStocks = await _inventoryService.GetCurrentStockForProductsAsync(productIds, inventoryFilter);
+                _uiThreadHelper.RunOnUIThread(() =>
                 {
-                    var model = new ProductModel(item);
+                    Items.Clear();
+                    CurrentPage = paginatedResults.CurrentPage;
+                    TotalPages = paginatedResults.TotalPages;
 
-                    if (productStocks.TryGetValue(model.Id.Value, out var stock))
+                    foreach (var item in paginatedResults.Items)
                     {
-                        model.CurrentStock = stock;
-                    }
+                        var model = new ProductModel(item);
 
-                    Items.Add(model);
-                }
-            });
+                        if (productStocks.TryGetValue(model.Id.Value, out var stock))
+                        {
+                            model.CurrentStock = stock;
+                        }
+
+                        Items.Add(model);
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - ProductSearchDialog.RefreshDataAsync");
+            }
         }
 
         [RelayCommand]

@@ -16,6 +16,7 @@ public partial class SupplierSearchDialog : TerminalDialog
         var viewModel = new SupplierSearchViewModel(filter, showHasPendingOrdersFilter);
         DataContext = viewModel;
         viewModel.RequestClose += (hasResult, result) => ViewModel_RequestClose(hasResult, result);
+        Closed += (_, _) => viewModel.Dispose();
 
         InitializeComponent();
     }

@@ -8,14 +8,18 @@ using Shared.DI.Infrastructure;
 using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
+using Shared.Ui.Interfaces;
 using System.Collections.ObjectModel;
 
 namespace Shared.Client.Wpf.ViewModels;
 
-public partial class CustomerSearchViewModel : ObservableObject {
+public partial class CustomerSearchViewModel : ObservableObject, IDisposable {
 
     private readonly ICustomerService _customerService;
     private readonly IEntityEventStore _entityEventStore;
+    private readonly IMessageDialogService _messageDialogService;
+    private readonly IDisposable _customerChangedHandler;
+    private int _refreshVersion;
     private readonly CustomerFilter? _filter;
 
 
@@ -50,6 +54,7 @@ public partial class CustomerSearchViewModel : ObservableObject {
     public CustomerSearchViewModel(CustomerFilter? filter = null, string[]? includes = null, bool showHasPendingOrdersFilter = false) {
         _customerService = ServiceLocator.GetRequiredService<ICustomerService>();
         _entityEventStore = ServiceLocator.GetRequiredService<IEntityEventStore>();
+        _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
 
         _filter = filter;
         _includes = includes ?? [];
@@ -57,7 +62,7 @@ public partial class CustomerSearchViewModel : ObservableObject {
         ShowHasPendingOrdersFilter = showHasPendingOrdersFilter;
         HasPendingOrders = ShowHasPendingOrdersFilter;
 
-        _entityEventStore.RegisterHandler<EntityChangedEvent<Customer>>(evt =>
+        _customerChangedHandler = _entityEventStore.RegisterHandler<EntityChangedEvent<Customer>>(evt =>
             System.Windows.Application.Current.Dispatcher.BeginInvoke(() => { _ = LoadDataAsync(); })
         );
 
@@ -65,16 +70,24 @@ public partial class CustomerSearchViewModel : ObservableObject {
     }
 
     private async Task LoadDataAsync() {
-        await RefreshItemsAsync();
+        try {
+            await RefreshItemsAsync();
+        }
+        catch (Exception ex) {
+            _messageDialogService.Show(ex.Message, "Erro - CustomerSearchViewModel.LoadDataAsync");
+        }
     }
 
     private async Task RefreshItemsAsync() {
+        var version = ++_refreshVersion;
         var filter = _filter?.GetClone() ?? new CustomerFilter();
         filter.HasPendingOrders = HasPendingOrders ? true : null;
 
         var includes = Array.Empty<string>().Union(_includes).ToArray();
 
         var result = await _customerService.GetPaginatedAsync(CurrentPage, PageSize, SearchQuery, filter, includes);
+
+        if (version != _refreshVersion) return;
 
         Items.Clear();
 
@@ -159,11 +172,15 @@ public partial class CustomerSearchViewModel : ObservableObject {
             return;
         }
 
-        await RefreshItemsAsync();
+        await LoadDataAsync();
     }
 
     partial void OnHasPendingOrdersChanged(bool oldValue, bool newValue) {
-        _ = RefreshItemsAsync();
+        _ = LoadDataAsync();
+    }
+
+    public void Dispose() {
+        _customerChangedHandler.Dispose();
     }
 
 }

@@ -23,6 +23,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly IMessageDialogService _messageDialogService;
         private readonly IProductTypeService _productTypeService;
         private readonly IUIThreadHelper _uiThreadHelper;
+        private int _refreshVersion;
 
         public ICollectionView DocumentsView { get; }
 
@@ -71,7 +72,14 @@ namespace Shared.Client.Wpf.ViewModels
 
         private async Task InitializeAsync()
         {
-            await RefreshDataAsync();
+            try
+            {
+                await RefreshDataAsync();
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - DocumentRFSearchViewModel.InitializeAsync");
+            }
         }
 
         private async Task RefreshDataAsync()
@@ -87,20 +95,29 @@ namespace Shared.Client.Wpf.ViewModels
 
         private async Task RefreshDocuments()
         {
-            var filters = new DocumentFilter() { DocumentTypeId = DocumentType.RFId, SupplierId = SelectedSupplier?.Id, DocumentStatusIds = [DocumentStatus.ConfirmedId] };
-            var datasource = await _documentService.GetAllAsync(filters, DocumentUtil.DocumentRFIncludes);
-            _uiThreadHelper.RunOnUIThread(() =>
+            var version = ++_refreshVersion;
+            try
             {
-                var selectedDocumentId = SelectedDocument?.Id;
-                Documents.Clear();
-
-                foreach (Document document in datasource)
+                var filters = new DocumentFilter() { DocumentTypeId = DocumentType.RFId, SupplierId = SelectedSupplier?.Id, DocumentStatusIds = [DocumentStatus.ConfirmedId] };
+                var datasource = await _documentService.GetAllAsync(filters, DocumentUtil.DocumentRFIncludes);
+                if (version != _refreshVersion) return;
+                _uiThreadHelper.RunOnUIThread(() =>
                 {
-                    Documents.Add(new DocumentModel(document));
-                }
+                    var selectedDocumentId = SelectedDocument?.Id;
+                    Documents.Clear();
 
-                SelectedDocument = selectedDocumentId == null ? null : Documents.FirstOrDefault(s => s.Id == selectedDocumentId);
-            });
+                    foreach (Document document in datasource)
+                    {
+                        Documents.Add(new DocumentModel(document));
+                    }
+
+                    SelectedDocument = selectedDocumentId == null ? null : Documents.FirstOrDefault(s => s.Id == selectedDocumentId);
+                });
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - DocumentRFSearchViewModel.RefreshDocuments");
+            }
         }
 
         [RelayCommand]

@@ -8,6 +8,7 @@ using Shared.DI.Infrastructure;
 using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
+using Shared.Ui.Interfaces;
 using System.Collections.ObjectModel;
 
 namespace Shared.Client.Wpf.ViewModels
@@ -17,6 +18,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly IProductService _productService = ServiceLocator.GetRequiredService<IProductService>();
         private readonly IEntityEventStore _entityEventStore = ServiceLocator.GetRequiredService<IEntityEventStore>();
         private readonly IInventoryService _inventoryService = ServiceLocator.GetRequiredService<IInventoryService>();
+        private readonly IMessageDialogService _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
         private readonly ProductFilter? _filter;
         private readonly Location? _stockLocation;
 
@@ -45,26 +47,33 @@ namespace Shared.Client.Wpf.ViewModels
 
         async Task LoadDataAsync()
         {
-            var includesToUse = new[] { "ProductType" }.Union(_includes).ToArray();
-            var paginatedResults = await _productService.GetPaginatedAsync(CurrentPage, PageSize, SearchQuery, _filter, includesToUse);
-
-            var productIds = paginatedResults.Items.Select(p => p.Id!.Value).ToList();
-            var currentStockDict = await _inventoryService.GetCurrentStockForProductsAsync(
-                productIds,
-                new InventoryFilter { LocationId = _stockLocation?.Id });
-
-            Items.Clear();
-            CurrentPage = paginatedResults.CurrentPage;
-            TotalPages = paginatedResults.TotalPages;
-
-            foreach (var product in paginatedResults.Items)
+            try
             {
-                var productModel = new ProductModel(product);
-                if (currentStockDict.TryGetValue(productModel.Id!.Value, out var stock))
+                var includesToUse = new[] { "ProductType" }.Union(_includes).ToArray();
+                var paginatedResults = await _productService.GetPaginatedAsync(CurrentPage, PageSize, SearchQuery, _filter, includesToUse);
+
+                var productIds = paginatedResults.Items.Select(p => p.Id!.Value).ToList();
+                var currentStockDict = await _inventoryService.GetCurrentStockForProductsAsync(
+                    productIds,
+                    new InventoryFilter { LocationId = _stockLocation?.Id });
+
+                Items.Clear();
+                CurrentPage = paginatedResults.CurrentPage;
+                TotalPages = paginatedResults.TotalPages;
+
+                foreach (var product in paginatedResults.Items)
                 {
-                    productModel.CurrentStock = stock;
+                    var productModel = new ProductModel(product);
+                    if (currentStockDict.TryGetValue(productModel.Id!.Value, out var stock))
+                    {
+                        productModel.CurrentStock = stock;
+                    }
+                    Items.Add(productModel);
                 }
-                Items.Add(productModel);
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - ProductSearchVM.LoadDataAsync");
             }
         }
 

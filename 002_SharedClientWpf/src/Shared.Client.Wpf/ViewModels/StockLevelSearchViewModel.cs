@@ -13,6 +13,7 @@ public partial class StockLevelSearchViewModel : ObservableObject
 {
     private readonly IInventoryService _inventoryService;
     private readonly IUIThreadHelper _uiThreadHelper;
+    private readonly IMessageDialogService _messageDialogService;
     private readonly InventoryFilter? _filter;
 
     public event Action<bool, StockLevel?>? RequestClose;
@@ -25,6 +26,7 @@ public partial class StockLevelSearchViewModel : ObservableObject
     {
         _inventoryService = ServiceLocator.GetRequiredService<IInventoryService>();
         _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
+        _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
 
         _filter = filter;
 
@@ -33,17 +35,24 @@ public partial class StockLevelSearchViewModel : ObservableObject
 
     private async Task RefreshItemsAsync()
     {
-        var stockLevels = await _inventoryService.GetStockLevelsAsync(_filter);
-
-        _uiThreadHelper.RunOnUIThread(() =>
+        try
         {
-            Items.Clear();
+            var stockLevels = await _inventoryService.GetStockLevelsAsync(_filter);
 
-            foreach (var stockLevel in stockLevels)
+            _uiThreadHelper.RunOnUIThread(() =>
             {
-                Items.Add(stockLevel);
-            }
-        });
+                Items.Clear();
+
+                foreach (var stockLevel in stockLevels)
+                {
+                    Items.Add(stockLevel);
+                }
+            });
+        }
+        catch (Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - StockLevelSearchViewModel.RefreshItemsAsync");
+        }
     }
 
     [RelayCommand]

@@ -7,14 +7,18 @@ using Shared.DI.Infrastructure;
 using Shared.Events;
 using Shared.Events.Interfaces;
 using Shared.Interfaces;
+using Shared.Ui.Interfaces;
 using System.Collections.ObjectModel;
 
 namespace Shared.Client.Wpf.ViewModels;
 
-public partial class SupplierSearchViewModel : ObservableObject {
+public partial class SupplierSearchViewModel : ObservableObject, IDisposable {
 
     private readonly ISupplierService _supplierService;
     private readonly IEntityEventStore _entityEventStore;
+    private readonly IMessageDialogService _messageDialogService;
+    private readonly IDisposable _supplierChangedHandler;
+    private int _refreshVersion;
     private readonly SupplierFilter? _filter;
 
 
@@ -47,13 +51,14 @@ public partial class SupplierSearchViewModel : ObservableObject {
     public SupplierSearchViewModel(SupplierFilter? filter = null, bool showHasPendingOrdersFilter = false) {
         _supplierService = ServiceLocator.GetRequiredService<ISupplierService>();
         _entityEventStore = ServiceLocator.GetRequiredService<IEntityEventStore>();
+        _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
 
         _filter = filter;
 
         ShowHasPendingOrdersFilter = showHasPendingOrdersFilter;
         HasPendingOrders = ShowHasPendingOrdersFilter;
 
-        _entityEventStore.RegisterHandler<EntityChangedEvent<Supplier>>(evt =>
+        _supplierChangedHandler = _entityEventStore.RegisterHandler<EntityChangedEvent<Supplier>>(evt =>
             System.Windows.Application.Current.Dispatcher.BeginInvoke(() => { _ = LoadDataAsync(); })
         );
 
@@ -61,14 +66,22 @@ public partial class SupplierSearchViewModel : ObservableObject {
     }
 
     private async Task LoadDataAsync() {
-        await RefreshItemsAsync();
+        try {
+            await RefreshItemsAsync();
+        }
+        catch (Exception ex) {
+            _messageDialogService.Show(ex.Message, "Erro - SupplierSearchViewModel.LoadDataAsync");
+        }
     }
 
     private async Task RefreshItemsAsync() {
+        var version = ++_refreshVersion;
         var filter = _filter?.GetClone() ?? new SupplierFilter();
         filter.HasPendingOrders = HasPendingOrders ? true : null;
 
         var result = await _supplierService.GetPaginatedAsync(CurrentPage, PageSize, SearchQuery, filter);
+
+        if (version != _refreshVersion) return;
 
         Items.Clear();
 
@@ -153,11 +166,15 @@ public partial class SupplierSearchViewModel : ObservableObject {
             return;
         }
 
-        await RefreshItemsAsync();
+        await LoadDataAsync();
     }
 
     partial void OnHasPendingOrdersChanged(bool oldValue, bool newValue) {
-        _ = RefreshItemsAsync();
+        _ = LoadDataAsync();
+    }
+
+    public void Dispose() {
+        _supplierChangedHandler.Dispose();
     }
 
 }

@@ -26,6 +26,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly IDocumentService _documentService;
         private readonly IMessageDialogService _messageDialogService;
         private readonly IUIThreadHelper _uiThreadHelper;
+        private int _refreshVersion;
 
         #region ObservableProperty
 
@@ -119,36 +120,45 @@ namespace Shared.Client.Wpf.ViewModels
         /// </summary>
         private async Task RefreshDocuments()
         {
-            string[] documentIncludes =
-            [
-                nameof(Document.Customer),
-                nameof(Document.DeliveryCustomerAddress),
-                nameof(Document.DocumentStatus)
-            ];
-
-            var documentFilter = new DocumentFilter
+            var version = ++_refreshVersion;
+            try
             {
-                DocumentTypeId = DocumentType.ECId,
-                CustomerId = SelectedCustomer?.Id,
-                DocumentStatusIds = [DocumentStatus.ConfirmedId]
-            };
+                string[] documentIncludes =
+                [
+                    nameof(Document.Customer),
+                    nameof(Document.DeliveryCustomerAddress),
+                    nameof(Document.DocumentStatus)
+                ];
 
-            var documents = await _documentService.GetAllAsync(documentFilter, documentIncludes);
-
-            _uiThreadHelper.RunOnUIThread(() =>
-            {
-                var selectedDocumentId = SelectedDocument?.Id;
-                Documents.Clear();
-
-                foreach (var document in documents)
+                var documentFilter = new DocumentFilter
                 {
-                    Documents.Add(new DocumentModel(document));
-                }
+                    DocumentTypeId = DocumentType.ECId,
+                    CustomerId = SelectedCustomer?.Id,
+                    DocumentStatusIds = [DocumentStatus.ConfirmedId]
+                };
 
-                SelectedDocument = selectedDocumentId is null
-                    ? null
-                    : Documents.FirstOrDefault(s => s.Id == selectedDocumentId);
-            });
+                var documents = await _documentService.GetAllAsync(documentFilter, documentIncludes);
+                if (version != _refreshVersion) return;
+
+                _uiThreadHelper.RunOnUIThread(() =>
+                {
+                    var selectedDocumentId = SelectedDocument?.Id;
+                    Documents.Clear();
+
+                    foreach (var document in documents)
+                    {
+                        Documents.Add(new DocumentModel(document));
+                    }
+
+                    SelectedDocument = selectedDocumentId is null
+                        ? null
+                        : Documents.FirstOrDefault(s => s.Id == selectedDocumentId);
+                });
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - DocumentECSearchViewModel.RefreshDocuments");
+            }
         }
 
         partial void OnSelectedCustomerChanged(Customer oldValue, Customer newValue)

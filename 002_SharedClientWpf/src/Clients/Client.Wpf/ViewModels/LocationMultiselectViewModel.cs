@@ -17,6 +17,7 @@ namespace Shared.Client.Wpf.ViewModels
         private readonly ILocationService _locationService;
         private readonly IEntityEventStore _entityEventStore;
         private readonly IUIThreadHelper _uiThreadHelper;
+        private readonly IMessageDialogService _messageDialogService;
         private readonly LocationFilter? _filter;
         private readonly string[]? _includes;
 
@@ -38,6 +39,7 @@ namespace Shared.Client.Wpf.ViewModels
             _locationService = ServiceLocator.GetRequiredService<ILocationService>();
             _entityEventStore = ServiceLocator.GetRequiredService<IEntityEventStore>();
             _uiThreadHelper = ServiceLocator.GetRequiredService<IUIThreadHelper>();
+            _messageDialogService = ServiceLocator.GetRequiredService<IMessageDialogService>();
 
             _filter = filter;
             _includes = includes;
@@ -117,27 +119,37 @@ namespace Shared.Client.Wpf.ViewModels
 
         private async Task LoadDataAsync()
         {
-            // always run on UI thread (safe for ObservableCollection)
-            await _uiThreadHelper.RunOnUIThreadAsync(async () =>
+            try
             {
-                // Preserve currently selected items based on Id
-                var selectedIds = GetSelectedItems().Select(i => i.Id).ToList();
-
-                // load all entities from service
-                List<Location> entities = await _locationService.GetAllAsync(
-                        _filter,
-                        _includes
-                );
-
-                Items.Clear();
-
-                foreach (var entity in entities)
+                // always run on UI thread (safe for ObservableCollection)
+                await _uiThreadHelper.RunOnUIThreadAsync(async () =>
                 {
-                    var selectableItem = new SelectableItem<Location>(entity, selectedIds.Contains(entity.Id));
+                    // Preserve currently selected items based on Id
+                    var selectedIds = GetSelectedItems().Select(i => i.Id).ToList();
 
-                    Items.Add(selectableItem);
-                }
-            });
+                    // load all entities that match the search query from service
+                    List<Location> entities = (await _locationService.GetPaginatedAsync(
+                            1,
+                            int.MaxValue,
+                            SearchQuery,
+                            _filter,
+                            _includes
+                    )).Items;
+
+                    Items.Clear();
+
+                    foreach (var entity in entities)
+                    {
+                        var selectableItem = new SelectableItem<Location>(entity, selectedIds.Contains(entity.Id));
+
+                        Items.Add(selectableItem);
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message, "Erro - LocationMultiselectVM.LoadDataAsync");
+            }
         }
         #endregion
 

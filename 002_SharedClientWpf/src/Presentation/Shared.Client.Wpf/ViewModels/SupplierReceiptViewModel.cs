@@ -34,6 +34,7 @@ public partial class SupplierReceiptViewModel : ObservableObject, ITextInputHand
     private readonly IUOMService _uomService;
     private readonly IEntityEventStore _entityEventStore;
     private readonly SessionManager _sessionManager;
+    private int _refreshVersion;
     public SupplierReceiptViewModel(
         IDocumentService documentService,
         IDocumentLeaseStore documentLeaseStore,
@@ -172,38 +173,52 @@ public partial class SupplierReceiptViewModel : ObservableObject, ITextInputHand
 
     protected async Task RefreshDocuments()
     {
-        DocumentFilter documentFilter = new()
+        var version = ++_refreshVersion;
+        try
         {
-            DocumentTypeId = DocumentType.RMId,
-            DocumentStatusIds = [DocumentStatus.OpenId],
-        };
-
-
-        var docs = await _documentService.GetAllAsync(documentFilter, DocumentUtil.DocumentRMIncludes);
-        docs = docs.OrderByDescending(d => d.Number).ToList();
-
-        var documentLeases = await _documentLeaseStore.GetActiveAsync();
-
-        _uiThreadHelper.RunOnUIThread(delegate ()
-        {
-            Guid? selectedDocumentId = SelectedDocument?.Id;
-            Documents.Clear();
-            foreach (Document document in docs)
+            DocumentFilter documentFilter = new()
             {
-                DocumentModel documentModel = new(document);
-                DocumentLease? lease = documentLeases.FirstOrDefault((DocumentLease dl) => dl.DocumentId == document.Id!.Value);
-                if (lease != null)
+                DocumentTypeId = DocumentType.RMId,
+                DocumentStatusIds = [DocumentStatus.OpenId],
+            };
+
+
+            var docs = await _documentService.GetAllAsync(documentFilter, DocumentUtil.DocumentRMIncludes);
+            if (!string.IsNullOrWhiteSpace(SearchQuery))
+            {
+                var found = (await _documentService.GetPaginatedOfTypeAndSeriesAsync(DocumentType.RMId, null, 1, int.MaxValue, SearchQuery)).Items;
+                docs = docs.Where(d => found.Any(f => f.Id == d.Id)).ToList();
+            }
+            docs = docs.OrderByDescending(d => d.Number).ToList();
+
+            var documentLeases = await _documentLeaseStore.GetActiveAsync();
+            if (version != _refreshVersion) return;
+
+            _uiThreadHelper.RunOnUIThread(delegate ()
+            {
+                Guid? selectedDocumentId = SelectedDocument?.Id;
+                Documents.Clear();
+                foreach (Document document in docs)
                 {
-                    documentModel.IsLocked = true;
+                    DocumentModel documentModel = new(document);
+                    DocumentLease? lease = documentLeases.FirstOrDefault((DocumentLease dl) => dl.DocumentId == document.Id!.Value);
+                    if (lease != null)
+                    {
+                        documentModel.IsLocked = true;
+                    }
+
+                    Documents.Add(documentModel);
                 }
 
-                Documents.Add(documentModel);
-            }
-
-            SelectedDocument = selectedDocumentId == null
-                ? Documents.FirstOrDefault()
-                : Documents.FirstOrDefault((DocumentModel d) => d.Id == selectedDocumentId);
-        });
+                SelectedDocument = selectedDocumentId == null
+                    ? Documents.FirstOrDefault()
+                    : Documents.FirstOrDefault((DocumentModel d) => d.Id == selectedDocumentId);
+            });
+        }
+        catch (System.Exception ex)
+        {
+            _messageDialogService.Show(ex.Message, "Erro - SupplierReceiptViewModel.RefreshDocuments", MessageDialogButton.OK, MessageDialogIcon.Error);
+        }
     }
 
     #endregion

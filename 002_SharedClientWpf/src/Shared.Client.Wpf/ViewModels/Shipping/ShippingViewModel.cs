@@ -41,6 +41,7 @@ namespace Shared.Client.Wpf.ViewModels
         private Terminal _terminal;
         private Location _terminalBuilding;
         private Series _terminalSeries;
+        private int _refreshVersion;
 
         [ObservableProperty]
         private DateTime date = DateTime.Today;
@@ -176,32 +177,49 @@ namespace Shared.Client.Wpf.ViewModels
 
         protected async Task RefreshDocuments()
         {
-            var filter = new DocumentFilter
+            var version = ++_refreshVersion;
+            try
             {
-                DocumentTypeId = DocumentType.EXId,
-                DocumentStatusIds = new List<Guid> { DocumentStatus.OpenId },
-            };
-            var documents = await _documentService.GetAllAsync(filter,
-                        Util.DocumentUtil.DocumentEXIncludes);
-            documents = documents.OrderByDescending(d => d.Number).ToList();
-            var documentLeases = await _documentLeaseStore.GetActiveAsync();
-            this._uiThreadHelper.RunOnUIThread(() =>
-            {
-                var currentSelectedDocumentId = this.SelectedDocument?.Id;
-                this.Documents.Clear();
-                foreach (var document in documents)
+                var filter = new DocumentFilter
                 {
-                    var documentModel = new DocumentModel(document);
-                    // Set locked a document if it is already being handled
-                    var documentLease = documentLeases.FirstOrDefault(dl => dl.DocumentId == document.Id.Value);
-                    if (documentLease != null)
-                        documentModel.IsLocked = true;
-                    this.Documents.Add(documentModel);
+                    DocumentTypeId = DocumentType.EXId,
+                    DocumentStatusIds = this.ShowClosed
+                            ? new List<Guid> { DocumentStatus.OpenId, DocumentStatus.ClosedId, DocumentStatus.FinishedId }
+                            : new List<Guid> { DocumentStatus.OpenId },
+                };
+                var documents = await _documentService.GetAllAsync(filter,
+                            Util.DocumentUtil.DocumentEXIncludes);
+                if (!string.IsNullOrWhiteSpace(this.SearchQuery))
+                {
+                    var found = (await _documentService.GetPaginatedOfTypeAndSeriesAsync(DocumentType.EXId, null, 1, int.MaxValue, this.SearchQuery)).Items;
+                    documents = documents.Where(d => found.Any(f => f.Id == d.Id)).ToList();
                 }
-                this.SelectedDocument = currentSelectedDocumentId != null
-                        ? this.Documents.FirstOrDefault(d => d.Id == currentSelectedDocumentId)
-                        : this.Documents.FirstOrDefault();  // first row in grid
-            });
+                documents = documents.OrderByDescending(d => d.Number).ToList();
+                var documentLeases = await _documentLeaseStore.GetActiveAsync();
+                if (version != _refreshVersion) return;
+                this._uiThreadHelper.RunOnUIThread(() =>
+                {
+                    var currentSelectedDocumentId = this.SelectedDocument?.Id;
+                    this.Documents.Clear();
+                    foreach (var document in documents)
+                    {
+                        var documentModel = new DocumentModel(document);
+                        // Set locked a document if it is already being handled
+                        var documentLease = documentLeases.FirstOrDefault(dl => dl.DocumentId == document.Id.Value);
+                        if (documentLease != null)
+                            documentModel.IsLocked = true;
+                        this.Documents.Add(documentModel);
+                    }
+                    this.SelectedDocument = currentSelectedDocumentId != null
+                            ? this.Documents.FirstOrDefault(d => d.Id == currentSelectedDocumentId)
+                            : this.Documents.FirstOrDefault();  // first row in grid
+                });
+            }
+            catch (Exception ex)
+            {
+                _messageDialogService.Show(ex.Message,
+                        "Erro - ShippingViewModel.RefreshDocuments");
+            }
         }
         #endregion
 
