@@ -392,6 +392,23 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
         }
     }
 
+    /// <summary>Regista a caixa; false (erro mostrado) se o registo falhou.</summary>
+    private async Task<bool> TryIncrementProduction(bool isManual = false)
+    {
+        try
+        {
+            await PrivateIncrementProduction(isManual);
+            return true;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Erro ao incrementar produção");
+            _messageDialogService.Show($"Erro: {ex.Message}", "Erro Interno",
+                MessageDialogButton.OK, MessageDialogIcon.Error);
+            return false;
+        }
+    }
+
     private bool CanIncrementProduction()
     {
         if (SelectedItem == null)
@@ -491,15 +508,8 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
 
         var (printLabel, printer, reportFile, numCopies) = dialog.Result.Value;
 
-        try
+        if (!await TryIncrementProduction())
         {
-            await PrivateIncrementProduction();
-        }
-        catch (Exception ex)
-        {
-            _logger.LogError(ex, "Erro ao incrementar produção");
-            _messageDialogService.Show($"Erro: {ex.Message}", "Erro Interno",
-                MessageDialogButton.OK, MessageDialogIcon.Error);
             return;
         }
 
@@ -559,15 +569,8 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
             return;
         }
 
-        try
+        if (!await TryIncrementProduction(isManual: true))
         {
-            await PrivateIncrementProduction(isManual: true);
-        }
-        catch (Exception ex)
-        {
-            _logger.LogError(ex, "Erro ao incrementar produção");
-            _messageDialogService.Show($"Erro: {ex.Message}", "Erro Interno",
-                MessageDialogButton.OK, MessageDialogIcon.Error);
             return;
         }
 
