@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -15,6 +16,7 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
     private readonly ObservableCollection<UOM> _availableUoms = [];
     private readonly ObservableCollection<UOM> _availablePurchaseUoms = [];
     private readonly ObservableCollection<UOM> _availableSalesUoms = [];
+    private readonly List<ProductUomModel> _observedProductUoms = [];
 
     public ObservableCollection<BOMModel> BOMs { get; } = [];
     public ObservableCollection<ProductSupplierModel> ProductSuppliers { get; } = [];
@@ -57,6 +59,7 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
         foreach (var pu in ProductUoms)
         {
             pu.PropertyChanged += ProductUom_PropertyChanged;
+            _observedProductUoms.Add(pu);
             _availableUoms.Add(pu.UOM);
             if (pu.UseInPurchase) _availablePurchaseUoms.Add(pu.UOM);
             if (pu.UseInSales) _availableSalesUoms.Add(pu.UOM);
@@ -71,6 +74,7 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
                         foreach (ProductUomModel pu in e.NewItems)
                         {
                             pu.PropertyChanged += ProductUom_PropertyChanged;
+                            _observedProductUoms.Add(pu);
                             _availableUoms.Add(pu.UOM);
                             if (pu.UseInPurchase) _availablePurchaseUoms.Add(pu.UOM);
                             if (pu.UseInSales) _availableSalesUoms.Add(pu.UOM);
@@ -82,6 +86,7 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
                         foreach (ProductUomModel pu in e.OldItems)
                         {
                             pu.PropertyChanged -= ProductUom_PropertyChanged;
+                            _observedProductUoms.Remove(pu);
                             _availableUoms.Remove(pu.UOM);
                             if (pu.UseInPurchase) _availablePurchaseUoms.Remove(pu.UOM);
                             if (pu.UseInSales) _availableSalesUoms.Remove(pu.UOM);
@@ -90,6 +95,9 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
                         goto case System.Collections.Specialized.NotifyCollectionChangedAction.Add;
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
+                    foreach (var pu in _observedProductUoms)
+                        pu.PropertyChanged -= ProductUom_PropertyChanged;
+                    _observedProductUoms.Clear();
                     _availableUoms.Clear();
                     _availablePurchaseUoms.Clear();
                     _availableSalesUoms.Clear();

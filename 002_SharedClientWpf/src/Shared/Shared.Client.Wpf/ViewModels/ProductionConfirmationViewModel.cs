@@ -459,6 +459,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
                 SelectedItem.ProductionBatch.Id!.Value);
 
             await _entityEventStore.Raise(new Shared.Events.EntityUpdatedEvent<ProductionRun>(response));
+            await RefreshItemsAsync();
         }
         catch (Exception ex)
         {
