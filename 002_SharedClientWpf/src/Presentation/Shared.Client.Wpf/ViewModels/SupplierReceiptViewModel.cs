@@ -186,8 +186,8 @@ public partial class SupplierReceiptViewModel : ObservableObject, ITextInputHand
             var docs = await _documentService.GetAllAsync(documentFilter, DocumentUtil.DocumentRMIncludes);
             if (!string.IsNullOrWhiteSpace(SearchQuery))
             {
-                var found = (await _documentService.GetPaginatedOfTypeAndSeriesAsync(DocumentType.RMId, null, 1, int.MaxValue, SearchQuery)).Items;
-                docs = docs.Where(d => found.Any(f => f.Id == d.Id)).ToList();
+                var found = (await _documentService.GetPaginatedOfTypeAndSeriesAsync(DocumentType.RMId, null, 1, int.MaxValue, SearchQuery)).Items.Select(f => f.Id).ToHashSet();
+                docs = docs.Where(d => found.Contains(d.Id)).ToList();
             }
             docs = docs.OrderByDescending(d => d.Number).ToList();
 

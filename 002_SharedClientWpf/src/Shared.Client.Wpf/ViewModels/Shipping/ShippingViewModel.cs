@@ -191,8 +191,8 @@ namespace Shared.Client.Wpf.ViewModels
                             Util.DocumentUtil.DocumentEXIncludes);
                 if (!string.IsNullOrWhiteSpace(this.SearchQuery))
                 {
-                    var found = (await _documentService.GetPaginatedOfTypeAndSeriesAsync(DocumentType.EXId, null, 1, int.MaxValue, this.SearchQuery)).Items;
-                    documents = documents.Where(d => found.Any(f => f.Id == d.Id)).ToList();
+                    var found = (await _documentService.GetPaginatedOfTypeAndSeriesAsync(DocumentType.EXId, null, 1, int.MaxValue, this.SearchQuery)).Items.Select(f => f.Id).ToHashSet();
+                    documents = documents.Where(d => found.Contains(d.Id)).ToList();
                 }
                 documents = documents.OrderByDescending(d => d.Number).ToList();
                 var documentLeases = await _documentLeaseStore.GetActiveAsync();
