@@ -1,4 +1,4 @@
-using Shared.Client.ViewModels;
+using Shared.Client.Wpf.ViewModels;
 using Shared.Common.Entities;
 using Shared.Common.Models;
 using Shared.Common.ValueObjects;

@@ -15,7 +15,7 @@ using Shared.Ui.Enums;
 using Shared.Ui.Interfaces;
 using Shared.Util;
 
-namespace Shared.Client.ViewModels;
+namespace Shared.Client.Wpf.ViewModels;
 
 public partial class ProductionProductDetailViewModel : ObservableObject {
     private readonly EggGraderModel _eggGrader;
