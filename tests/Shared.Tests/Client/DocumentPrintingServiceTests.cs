@@ -7,7 +7,7 @@ using Shared.Tests.Common;
 
 namespace Shared.Tests.Client;
 
-/// <summary>J9, J10: the real API server loads only the parts of a document that are asked for.</summary>
+/// <summary>Printing a document or its pallet labels: the real API server loads only the parts of a document that are asked for.</summary>
 public class DocumentPrintingServiceTests
 {
     /// <summary>Every part of a document that the print DTOs are filled from.</summary>

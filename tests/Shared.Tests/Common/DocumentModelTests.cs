@@ -8,11 +8,11 @@ using Shared.Interfaces;
 
 namespace Shared.Tests.Common;
 
-// J15 (document screens): the document edit models, the document validator and the barcode processor under the RM and EX screens.
+// The document screens: the document edit models, the document validator and the barcode processor under the RM and EX screens.
 public class DocumentModelTests
 {
     [Fact]
-    public void J15_DocumentModelEditsReachTheEntity()
+    public void DocumentModelEditsReachTheEntity()
     {
         var address = new CustomerAddress { Id = Guid.NewGuid(), Address = "Rua 1" };
         var customer = new Customer { Id = Guid.NewGuid(), Name = "Cliente", CustomerAddresses = [address] };
@@ -130,7 +130,7 @@ public class DocumentModelTests
         Assert.Null(Gs1Data.Parse(barcode));
 
     [Fact]
-    public async Task J15_BarcodeProcessorFindsProductsAndPallets()
+    public async Task BarcodeProcessorFindsProductsAndPallets()
     {
         var eggs = new Product { Id = Guid.NewGuid(), Barcode = "OVOS-M", GTIN = "5601234567892", ProductPackagings = [new ProductPackaging { GTIN = "15601234567899" }] };
         var pallet = new HandlingUnit { Id = Guid.NewGuid(), HandlingUnitIdentifier = "356012345000000017" };

@@ -6,7 +6,7 @@ using Shared.Util;
 
 namespace Shared.Tests.Common;
 
-// J5
+// Document helpers: includes per document type, AdjustTime, unsent customer orders.
 public class DocumentUtilTests
 {
     private static readonly Guid SystemX = Guid.NewGuid(), SystemY = Guid.NewGuid();
@@ -26,7 +26,7 @@ public class DocumentUtilTests
     }
 
     [Fact]
-    public async Task J5_UnsentCustomerOrdersSubtractWhatWasShipped()
+    public async Task UnsentCustomerOrdersSubtractWhatWasShipped()
     {
         DocumentLine partly = Line(10, PackagedEgg, SystemX), shipped = Line(3, PackagedEgg, SystemX);
         Document partlyShipped = Doc(partly, Line(5, PackagedEgg, SystemY), Line(2, RawEgg, SystemX)),

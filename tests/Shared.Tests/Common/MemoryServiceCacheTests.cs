@@ -4,7 +4,7 @@ using Shared.Common.Entities;
 
 namespace Shared.Tests.Common;
 
-// J6
+// Service results cached in memory.
 public class MemoryServiceCacheTests
 {
     private readonly MemoryServiceCache _cache = new(new MemoryCache(new MemoryCacheOptions()));
@@ -18,7 +18,7 @@ public class MemoryServiceCacheTests
     };
 
     [Fact]
-    public async Task J6_ConcurrentCallersOfOneKeyRunTheFactoryOnce()
+    public async Task ConcurrentCallersOfOneKeyRunTheFactoryOnce()
     {
         var results = await Task.WhenAll(Enumerable.Range(0, 20).Select(_ => Task.Run(() => _cache.GetOrCreateAsync("k", null, Factory("v", 50)))));
 

@@ -5,11 +5,11 @@ using Shared.Common.ValueObjects;
 
 namespace Shared.Tests.Common;
 
-// J7: an edit model writes through to its entity, child model collections to the entity's lists.
+// An edit model writes through to its entity, child model collections to the entity's lists.
 public class ModelTests
 {
     [Fact]
-    public void J7_ProductionRunModelEditsReachTheEntity()
+    public void ProductionRunModelEditsReachTheEntity()
     {
         var run = new ProductionRunModel();
         var origin = new Location { Id = Guid.NewGuid() };

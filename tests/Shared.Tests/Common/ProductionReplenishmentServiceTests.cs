@@ -7,7 +7,7 @@ using Shared.Interfaces;
 
 namespace Shared.Tests.Common;
 
-// J4
+// A production run's replenishments.
 public class ProductionReplenishmentServiceTests
 {
     private static readonly ProductType RawEgg = new() { Id = Guid.NewGuid(), Code = "rawegg" };
@@ -74,7 +74,7 @@ public class ProductionReplenishmentServiceTests
         list.ToDictionary(r => r.Name, r => (r.IsRequired, r.Quantity, r.Stock, r.Lines.Count));
 
     [Fact]
-    public async Task J4_SumsNeedsAndStockOfTheRunsActiveProducts()
+    public async Task SumsNeedsAndStockOfTheRunsActiveProducts()
     {
         var result = ByName(await Service().CalculateReplenishmentsAsync(Run()));
 

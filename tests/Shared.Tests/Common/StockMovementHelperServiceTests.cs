@@ -5,7 +5,7 @@ using Shared.Services;
 
 namespace Shared.Tests.Common;
 
-// J18
+// Stock movements of the production screens.
 public class StockMovementHelperServiceTests
 {
     private readonly DocumentType _ms = new() { Id = Guid.NewGuid(), Code = "MS" };

@@ -2,11 +2,11 @@ using Shared.Common.Util;
 
 namespace Shared.Tests.Common;
 
-// J3: factors are relative to the category's reference unit (quantity / source * target).
+// Factors are relative to the category's reference unit (quantity / source * target).
 public class UomConverterTests
 {
     [Fact]
-    public void J3_ConvertsThroughTheReferenceUnit() =>
+    public void ConvertsThroughTheReferenceUnit() =>
         Assert.Equal(1500m, UOMConverter.Convert(3m, 2m, 1000m)); // 3 half-kilos (2 per kg) => 1500 g (1000 per kg)
 
     [Theory]

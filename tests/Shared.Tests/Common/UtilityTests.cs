@@ -11,13 +11,13 @@ using Shared.Interfaces;
 
 namespace Shared.Tests.Common;
 
-// J8
+// Utilities, the default lookups of IProductService and the GS1 barcodes of the print DTOs.
 public class UtilityTests
 {
     private static readonly JsonSerializerOptions HubJson = new(JsonSerializerDefaults.Web); // SignalR's JSON protocol
 
     [Fact]
-    public void J8_PerfTraceRecordsMarksInOrderAndCrossesTheHub()
+    public void PerfTraceRecordsMarksInOrderAndCrossesTheHub()
     {
         var trace = new PerfTrace("Document_Print", ("terminal", "T1"));
         trace.Mark("loaded");

@@ -6,7 +6,7 @@ using Shared.Common.Validators;
 
 namespace Shared.Tests.Common;
 
-// J1 (master data) and J2 (production run and its supplies).
+// Master data, and a production run and its supplies.
 public class ValidatorTests
 {
     private static ValidationResult R(string reason) => new(reason == "", reason);
@@ -25,7 +25,7 @@ public class ValidatorTests
     };
 
     [Fact]
-    public void J1_ProductWithPackagingAndSupplierIsValid() =>
+    public void ProductWithPackagingAndSupplierIsValid() =>
         Assert.Equal(Ok, new ProductValidator().Validate(PackagedEgg()));
 
     private static readonly Dictionary<string, Action<Product>> ProductEdits = new()
@@ -146,7 +146,7 @@ public class ValidatorTests
     public void ReportFileNameRules(string name, string reason) =>
         Assert.Equal(R(reason), new ReportFileValidator().Validate(name));
 
-    // J2
+    // A production run and its supplies.
 
     private static ProductionRunSupply Supply() => new()
     {
@@ -173,7 +173,7 @@ public class ValidatorTests
     };
 
     [Fact]
-    public void J2_ProductionRunWithBatchSupplyAndProductIsValid() =>
+    public void ProductionRunWithBatchSupplyAndProductIsValid() =>
         Assert.Equal(Ok, new ProductionRunValidator().Validate(Run()));
 
     private static readonly Dictionary<string, Action<ProductionRun>> RunEdits = new()

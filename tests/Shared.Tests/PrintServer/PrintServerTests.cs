@@ -6,7 +6,7 @@ using static Shared.Tests.PrintServer.PrintServerFixture;
 
 namespace Shared.Tests.PrintServer;
 
-/// <summary>J9–J11: the API server asks the print server to print, and its entity events reach the event store's handlers.</summary>
+/// <summary>The API server asks the print server to print, and its entity events reach the event store's handlers.</summary>
 public class PrintServerTests(PrintServerFixture fixture) : IClassFixture<PrintServerFixture>
 {
     private Document Document => fixture.Seed.Documents[0];
