@@ -84,11 +84,11 @@ namespace Shared.Client.Wpf.ViewModels
 
         private async Task RefreshDataAsync()
         {
-            await RefreshDocumentTypes();
+            await RefreshProductTypes();
             await RefreshDocuments();
         }
 
-        private async Task RefreshDocumentTypes()
+        private async Task RefreshProductTypes()
         {
             _productTypes = await _productTypeService.GetAllAsync();
         }
