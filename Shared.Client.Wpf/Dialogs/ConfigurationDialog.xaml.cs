@@ -13,7 +13,7 @@ public partial class ConfigurationDialog : Window
     {
         DataContext = viewModel;
 
-        viewModel.RequestClose = new Action<bool, IClientSettings?>(ConfigurationViewModel_RequestClose);
+        viewModel.RequestClose = ConfigurationViewModel_RequestClose;
 
         InitializeComponent();
     }
@@ -28,9 +28,9 @@ public partial class ConfigurationDialog : Window
         return int.TryParse(text, out _);
     }
 
-    private void ConfigurationViewModel_RequestClose(bool HasResult, IClientSettings? Result)
+    private void ConfigurationViewModel_RequestClose(bool hasResult, IClientSettings? result)
     {
-        this.Result = Result;
-        DialogResult = HasResult;
+        Result = result;
+        DialogResult = hasResult;
     }
 }
