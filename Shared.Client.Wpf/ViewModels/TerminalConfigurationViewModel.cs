@@ -168,8 +168,8 @@ public partial class TerminalConfigurationViewModel : ObservableObject
     {
         await _uiThreadHelper.RunOnUIThreadAsync(async () =>
         {
-            var reportPrintResult = await _reportFileService.GetByTypeIdAsync("palletlabels");
-            var reports = reportPrintResult.Where(pr => !pr.IsInternal).ToList();
+            var reportFiles = await _reportFileService.GetByTypeIdAsync("palletlabels");
+            var reports = reportFiles.Where(pr => !pr.IsInternal).ToList();
             PalletLabelReports.Clear();
             foreach (var report in reports)
             {
@@ -181,8 +181,8 @@ public partial class TerminalConfigurationViewModel : ObservableObject
     {
         await _uiThreadHelper.RunOnUIThreadAsync(async () =>
         {
-            var reportPrintResult = await _reportFileService.GetByTypeIdAsync("packaginglabels");
-            var reports = reportPrintResult.Where(pr => !pr.IsInternal).ToList();
+            var reportFiles = await _reportFileService.GetByTypeIdAsync("packaginglabels");
+            var reports = reportFiles.Where(pr => !pr.IsInternal).ToList();
             PackagingLabelReports.Clear();
             foreach (var report in reports)
             {
@@ -194,8 +194,8 @@ public partial class TerminalConfigurationViewModel : ObservableObject
     {
         await _uiThreadHelper.RunOnUIThreadAsync(async () =>
         {
-            var reportPrintResult = await _reportFileService.GetByTypeIdAsync("documents");
-            var reports = reportPrintResult.Where(pr => !pr.IsInternal).ToList();
+            var reportFiles = await _reportFileService.GetByTypeIdAsync("documents");
+            var reports = reportFiles.Where(pr => !pr.IsInternal).ToList();
             DocumentReports.Clear();
             foreach (var report in reports)
             {
