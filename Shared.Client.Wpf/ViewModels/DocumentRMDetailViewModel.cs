@@ -210,9 +210,9 @@ namespace Shared.Client.Wpf.ViewModels
                     .ToList();
 
                 DocumentStatuses.Clear();
-                foreach (DocumentStatus? documentStakus in newDocumentStatuses)
+                foreach (DocumentStatus? documentStatus in newDocumentStatuses)
                 {
-                    DocumentStatuses.Add(documentStakus);
+                    DocumentStatuses.Add(documentStatus);
                 }
             });
         }
@@ -260,17 +260,14 @@ namespace Shared.Client.Wpf.ViewModels
         protected async Task RefreshDestinationLocations()
         {
             // Get Locations
-            List<Location>? originLocations = new List<Location>();
             var locations = await _locationService.GetAllAsync(new LocationFilter { HasStock = true, ParentId = _terminalBuilding!.Id!.Value });
-            
-            originLocations = locations;
 
             _uiThreadHelper.RunOnUIThread(() =>
             {
                 var selectedDestinationLocationId = DocumentModel.DestinationLocation?.Id;
                 DestinationLocations.Clear();
 
-                foreach (var p in originLocations)
+                foreach (var p in locations)
                 {
                     DestinationLocations.Add(p);
                 }
@@ -653,9 +650,9 @@ namespace Shared.Client.Wpf.ViewModels
         [RelayCommand]
         public void PackLines()
         {
-            var documentLinesToPack = DocumentModel.DocumentLines.SelectMany(dl => dl.DocumentLineAllocations).Where(dla => dla.DestinationHandlingUnit == null).ToList();
+            var allocationsToPack = DocumentModel.DocumentLines.SelectMany(dl => dl.DocumentLineAllocations).Where(dla => dla.DestinationHandlingUnit == null).ToList();
 
-            if (documentLinesToPack.Count() == 0)
+            if (allocationsToPack.Count() == 0)
             {
                 _messageDialogService.Show("Não existem produtos para paletizar", "Erro Validação", MessageDialogButton.OK, MessageDialogIcon.Warning);
                 return;
@@ -672,17 +669,17 @@ namespace Shared.Client.Wpf.ViewModels
 
             HandlingUnits.Add(handlingUnit);
 
-            foreach (var documentLine in documentLinesToPack)
+            foreach (var allocation in allocationsToPack)
             {
-                documentLine.DestinationHandlingUnit = handlingUnit;
+                allocation.DestinationHandlingUnit = handlingUnit;
             }
         }
 
         private bool CanPackLines()
         {
-            var documentLinesToPack = DocumentModel.DocumentLines.SelectMany(dl => dl.DocumentLineAllocations).Where(dla => dla.DestinationHandlingUnit == null).ToList();
+            var allocationsToPack = DocumentModel.DocumentLines.SelectMany(dl => dl.DocumentLineAllocations).Where(dla => dla.DestinationHandlingUnit == null).ToList();
 
-            if (documentLinesToPack.Count() == 0)
+            if (allocationsToPack.Count() == 0)
             {
                 return false;
             }
@@ -731,7 +728,7 @@ namespace Shared.Client.Wpf.ViewModels
 
             if(document.DocumentStatus.Code == "finished")
             {
-                // check stock availability
+                // lines whose allocations fall short of the ordered quantity
                 if (document.DocumentLines.Any(dl => dl.OrderedQuantity > (dl.DocumentLineAllocations ?? new List<DocumentLineAllocation>()).Sum(dla => dla.Quantity)))
                 {
                     if(_messageDialogService.Show("Existem linha não satisfeitas\n Tem a certeza que quer fechar o documento?", "Confirmação", MessageDialogButton.OKCancel, MessageDialogIcon.Question) == MessageDialogResult.Cancel)
