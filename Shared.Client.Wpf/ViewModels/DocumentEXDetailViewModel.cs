@@ -342,17 +342,17 @@ namespace Shared.Client.Wpf.ViewModels
                 };
                 var dbLocations = await _locationService.GetAllAsync(locationFilter);
 
-                Guid? selectedPavilionId = null;
+                Guid? selectedOriginLocationId = null;
                 if (DocumentModel.OriginLocation != null)
-                    selectedPavilionId = DocumentModel.OriginLocation.Id;
+                    selectedOriginLocationId = DocumentModel.OriginLocation.Id;
 
                 OriginLocations.Clear();
                 foreach (var item in dbLocations)
                     OriginLocations.Add(item);
 
                 DocumentModel.OriginLocation = null;
-                if (selectedPavilionId != null)
-                    DocumentModel.OriginLocation = OriginLocations.FirstOrDefault(p => p.Id == selectedPavilionId);
+                if (selectedOriginLocationId != null)
+                    DocumentModel.OriginLocation = OriginLocations.FirstOrDefault(p => p.Id == selectedOriginLocationId);
 
                 if (DocumentModel.OriginLocation == null && OriginLocations.Count() > 0)
                     DocumentModel.OriginLocation = OriginLocations.FirstOrDefault();
@@ -701,8 +701,8 @@ namespace Shared.Client.Wpf.ViewModels
                 {
                     // when we are removing a component line, we check if there are any other component lines left
                     // if there are not, we remove the entire origin document
-                    var bomLines = DocumentModel.DocumentLines.FirstOrDefault(l => l.OriginDocumentId == originDocumentId && l.DocumentLineType == DocumentLineType.FinishedProduct);
-                    if(bomLines != null)
+                    var bomLine = DocumentModel.DocumentLines.FirstOrDefault(l => l.OriginDocumentId == originDocumentId && l.DocumentLineType == DocumentLineType.FinishedProduct);
+                    if(bomLine != null)
                     {
                         var componentLinesLeft = DocumentModel.DocumentLines.Any(l =>
                             l.OriginDocumentId == originDocumentId
@@ -742,12 +742,12 @@ namespace Shared.Client.Wpf.ViewModels
         [RelayCommand]
         public void PackLines()
         {
-            var newLines = DocumentModel.DocumentLines
+            var allocationsToPack = DocumentModel.DocumentLines
                 .SelectMany(dl => dl.DocumentLineAllocations)
                 .Where(dla => dla.DestinationHandlingUnit == null)
                 .ToList();
 
-            if (newLines.Count() == 0)
+            if (allocationsToPack.Count() == 0)
             {
                 _messageDialogService.Show("Não existem produtos para paletizar", "Erro Validação",
                     MessageDialogButton.OK, MessageDialogIcon.Warning);
@@ -769,20 +769,20 @@ namespace Shared.Client.Wpf.ViewModels
 
             HandlingUnits.Add(palletHandlingUnit);
 
-            foreach (var l in newLines)
+            foreach (var allocation in allocationsToPack)
             {
-                l.DestinationHandlingUnit = palletHandlingUnit;
+                allocation.DestinationHandlingUnit = palletHandlingUnit;
             }
         }
 
         private bool CanPackLines()
         {
-            var handlingUnitLines = DocumentModel.DocumentLines
+            var allocationsToPack = DocumentModel.DocumentLines
                 .SelectMany(dl => dl.DocumentLineAllocations)
                 .Where(dla => dla.DestinationHandlingUnit == null)
                 .ToList();
 
-            if (!handlingUnitLines.Any())
+            if (!allocationsToPack.Any())
             {
                 return false;
             }
