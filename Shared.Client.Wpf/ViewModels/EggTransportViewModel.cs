@@ -50,12 +50,12 @@ public partial class EggTransportViewModel : ObservableObject
 
     public void ProcessBarcode(string lpnToMove)
     {
-        var line = AvailableHandlingUnits.FirstOrDefault(l => l.HandlingUnitIdentifier == lpnToMove);
+        var handlingUnit = AvailableHandlingUnits.FirstOrDefault(hu => hu.HandlingUnitIdentifier == lpnToMove);
 
-        if (line != null)
+        if (handlingUnit != null)
         {
-            AvailableHandlingUnits.Remove(line);
-            SelectedHandlingUnits.Add(line);
+            AvailableHandlingUnits.Remove(handlingUnit);
+            SelectedHandlingUnits.Add(handlingUnit);
         }
     }
 
@@ -287,11 +287,9 @@ public partial class EggTransportViewModel : ObservableObject
             var terminal = await _terminalService.FindByIdAsync(_sessionManager.TerminalId!.Value);
             _terminal = new TerminalModel(terminal);
 
-            var series = await _seriesService.FindByIdAsync(_terminal.SeriesId!.Value);
-            _terminalSeries = series;
+            _terminalSeries = await _seriesService.FindByIdAsync(_terminal.SeriesId!.Value);
 
-            var building = await _locationService.FindByIdAsync(_terminal.LocationId!.Value);
-            _terminalBuilding = building;
+            _terminalBuilding = await _locationService.FindByIdAsync(_terminal.LocationId!.Value);
 
             if (_terminalBuilding.ParentId is not null)
             {
@@ -448,7 +446,6 @@ public partial class EggTransportViewModel : ObservableObject
 
 
                 var buildingId = SelectedOriginLocation!.ParentId ?? SelectedOriginLocation!.Id!.Value;
-                var includes = new[] { nameof(Location.Parent) };
 
                 var locations = (await _locationService.GetAllAsync(new LocationFilter { HasStock = true, CanReceiveEggs = true }, new[] { nameof(Location.Parent) })).ToList().Where(l => l.ParentId != buildingId);
 
@@ -530,28 +527,28 @@ public partial class EggTransportViewModel : ObservableObject
     {
         await _uiThreadHelper.RunOnUIThreadAsync(() =>
         {
-            var selectedSelecteHandlingUnitId = SelectedSelectedHandlingUnit?.Id;
+            var selectedSelectedHandlingUnitId = SelectedSelectedHandlingUnit?.Id;
 
-            var tempList = new ObservableCollection<HandlingUnit>(SelectedHandlingUnits);
+            var previouslySelected = new ObservableCollection<HandlingUnit>(SelectedHandlingUnits);
 
             SelectedHandlingUnits.Clear();
 
-            foreach (var line in AvailableHandlingUnits)
+            foreach (var handlingUnit in AvailableHandlingUnits)
             {
-                if (tempList.Any(l => l.Id == line.Id))
+                if (previouslySelected.Any(l => l.Id == handlingUnit.Id))
                 {
-                    SelectedHandlingUnits.Add(line);
+                    SelectedHandlingUnits.Add(handlingUnit);
                 }
             }
 
-            foreach (var line in SelectedHandlingUnits)
+            foreach (var handlingUnit in SelectedHandlingUnits)
             {
-                AvailableHandlingUnits.Remove(line);
+                AvailableHandlingUnits.Remove(handlingUnit);
             }
 
-            if (selectedSelecteHandlingUnitId is not null)
+            if (selectedSelectedHandlingUnitId is not null)
             {
-                SelectedSelectedHandlingUnit = SelectedHandlingUnits.FirstOrDefault(l => l.Id == selectedSelecteHandlingUnitId);
+                SelectedSelectedHandlingUnit = SelectedHandlingUnits.FirstOrDefault(l => l.Id == selectedSelectedHandlingUnitId);
             }
 
         });
@@ -566,15 +563,15 @@ public partial class EggTransportViewModel : ObservableObject
     {
         while (true)
         {
-            var line = AvailableHandlingUnits.FirstOrDefault();
+            var handlingUnit = AvailableHandlingUnits.FirstOrDefault();
 
-            if (line is null)
+            if (handlingUnit is null)
             {
                 break;
             }
 
-            SelectedHandlingUnits.Add(line);
-            AvailableHandlingUnits.Remove(line);
+            SelectedHandlingUnits.Add(handlingUnit);
+            AvailableHandlingUnits.Remove(handlingUnit);
         }
     }
     public bool CanSelectAll()
@@ -587,15 +584,15 @@ public partial class EggTransportViewModel : ObservableObject
     {
         while (true)
         {
-            var line = SelectedHandlingUnits.FirstOrDefault();
+            var handlingUnit = SelectedHandlingUnits.FirstOrDefault();
 
-            if (line is null)
+            if (handlingUnit is null)
             {
                 break;
             }
 
-            AvailableHandlingUnits.Add(line);
-            SelectedHandlingUnits.Remove(line);
+            AvailableHandlingUnits.Add(handlingUnit);
+            SelectedHandlingUnits.Remove(handlingUnit);
         }
     }
     public bool CanUnselectAll()
@@ -782,13 +779,10 @@ public partial class EggTransportViewModel : ObservableObject
         var groupedByProduct = stockLevels.GroupBy(c => c.Product.Id!.Value)
                                     .ToDictionary(g => g.Key, g => g.ToList());
 
-        var packaginMaterialAllocations = new List<PackagingMaterialAllocation>();
+        var packagingMaterialAllocations = new List<PackagingMaterialAllocation>();
 
         foreach (var (_, hus) in groupedByProduct)
         {
-            var uom = hus[0].UOM!;
-            var product = hus[0].Product!;
-
             foreach (var hu in hus)
             {
                 var allocation = new PackagingMaterialAllocation
@@ -803,13 +797,13 @@ public partial class EggTransportViewModel : ObservableObject
                     UOM = hu.UOM,
                     StockMovementType = Data.Entities.Enums.StockMovementType.Transport,
                 };
-                packaginMaterialAllocations.Add(allocation);
+                packagingMaterialAllocations.Add(allocation);
             }
         }
 
         await Task.CompletedTask;
 
-        return packaginMaterialAllocations;
+        return packagingMaterialAllocations;
     }
     #endregion
 
@@ -834,14 +828,14 @@ public partial class EggTransportViewModel : ObservableObject
         };
 
         List<DocumentLine> documentLines = new();
-        List<PackagingMaterialAllocation> packaginMaterialAllocations  = new();
+        List<PackagingMaterialAllocation> packagingMaterialAllocations  = new();
         
-        foreach (var line in SelectedHandlingUnits.ToList())
+        foreach (var handlingUnit in SelectedHandlingUnits.ToList())
         {
             var stockLevels = await _inventoryService.GetRawStockLevelsAsync(
                 new InventoryFilter
                 {
-                    HandlingUnitId = line.Id,
+                    HandlingUnitId = handlingUnit.Id,
                 });
             var stockLevelsProduct = stockLevels.Where(hu => hu.Status == Data.Entities.Enums.StockStatus.Product).ToList();
             var packagingHandlingUnitContents = stockLevels.Where(hu => hu.Status == Data.Entities.Enums.StockStatus.PackagingMaterial).ToList();
@@ -854,7 +848,7 @@ public partial class EggTransportViewModel : ObservableObject
 
             foreach (var item in await GeneratePackaginMaterialAllocations(packagingHandlingUnitContents))
             {
-                packaginMaterialAllocations.Add(item);
+                packagingMaterialAllocations.Add(item);
             }
 
 
@@ -863,7 +857,7 @@ public partial class EggTransportViewModel : ObservableObject
         }
 
         document.DocumentLines = documentLines;
-        document.PackagingMaterialAllocations = packaginMaterialAllocations;
+        document.PackagingMaterialAllocations = packagingMaterialAllocations;
 
         if (ValidateDocument(document) == false) { return; }
 
