@@ -208,7 +208,7 @@ public partial class InternalMovementViewModel : ObservableObject
     }
     protected async Task RefreshUsers()
     {
-        var _users = await _userService.GetAllAsync();
+        var users = await _userService.GetAllAsync();
         var tcs = new TaskCompletionSource<bool>();
         System.Windows.Application.Current.Dispatcher.Invoke(() =>
         {
@@ -220,7 +220,7 @@ public partial class InternalMovementViewModel : ObservableObject
                     selectedUserId = SelectedUser.Id;
                 }
                 Users.Clear();
-                foreach (var user in _users)
+                foreach (var user in users)
                 {
                     Users.Add(user);
                 }
