@@ -84,7 +84,7 @@ namespace Shared.Client.Wpf.ViewModels
             IProductService productService,
             ISeriesService seriesService,
             Client.Managers.SessionManager sessionManager,
-            ICustomerService supplierService,
+            ICustomerService customerService,
             ITerminalService terminalService,
             IUOMService uomService,
             IUIThreadHelper uiThreadHelper)
@@ -97,7 +97,7 @@ namespace Shared.Client.Wpf.ViewModels
             _messageDialogService = messageDialogService;
             _seriesService = seriesService;
             _sessionManager = sessionManager;
-            _customerService = supplierService;
+            _customerService = customerService;
             _terminalService = terminalService;
             _uomService = uomService;
             _uiThreadHelper = uiThreadHelper;
@@ -145,8 +145,7 @@ namespace Shared.Client.Wpf.ViewModels
 
         protected async Task RefreshData()
         {
-            var statsTask = RefreshStats();
-            await Task.WhenAll(statsTask);
+            await Task.WhenAll(RefreshStats());
             await RefreshDocuments();
         }
 
@@ -246,11 +245,11 @@ namespace Shared.Client.Wpf.ViewModels
                 // Fetch the origin document with all lines/artigo/uom includes
                 var originDocument = await _documentService.FindByIdAsync(
                     dlg.Result.Id!.Value, Util.DocumentUtil.DocumentEXIncludes);
-                var documentSaida = await _documentTypeService.GetAllAsync();
-                var saidaDocType = documentSaida.First(d => d.Code == "RM");
+                var documentTypes = await _documentTypeService.GetAllAsync();
+                var documentType = documentTypes.First(d => d.Code == "RM");
                 var document = new Document
                 {
-                    DocumentType = saidaDocType,
+                    DocumentType = documentType,
                     Series = this._terminalSeries,
                     Date = DateTime.Today,
                     Customer = dlg.Result.Customer,

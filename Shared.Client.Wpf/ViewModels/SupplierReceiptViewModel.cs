@@ -45,7 +45,7 @@ public partial class SupplierReceiptViewModel : ObservableObject, ITextInputHand
         IProductService productService,
         ISeriesService seriesService,
         SessionManager sessionManager,
-        ICustomerService supplierService,
+        ICustomerService customerService,
         ITerminalService terminalService,
         IUOMService uomService,
         IUIThreadHelper uiThreadHelper
@@ -59,7 +59,7 @@ public partial class SupplierReceiptViewModel : ObservableObject, ITextInputHand
         _messageDialogService = messageDialogService;
         _seriesService = seriesService;
         _sessionManager = sessionManager;
-        _customerService = supplierService;
+        _customerService = customerService;
         _terminalService = terminalService;
         _uomService = uomService;
         _uiThreadHelper = uiThreadHelper;
