@@ -73,7 +73,6 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
     private readonly ITradeLotService _tradeLotService;
     private readonly IUIThreadHelper _uiThreadHelper;
 
-    // Dependencies injected via constructor
     private readonly IEntityEventStore _entityEventStore;
 
     // Additional collections
@@ -337,12 +336,12 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
 
             if (unfinishedProductionRun.Date.Date < DateTime.Today)
             {
-                await FinishingAndStartNewAsync();
+                await FinishAndStartNewAsync();
             }
         }
     }
 
-    private async Task FinishingAndStartNewAsync()
+    private async Task FinishAndStartNewAsync()
     {
         if (ProductionRunModel == null)
         {
@@ -444,12 +443,10 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
         }
 
         _terminalSeries = await _seriesService.FindByIdAsync(_terminal.SeriesId!.Value);
-        Location terminalBuilding = await _locationService.FindByIdAsync(_terminal.LocationId!.Value);
-        _terminalBuilding = terminalBuilding;
+        _terminalBuilding = await _locationService.FindByIdAsync(_terminal.LocationId!.Value);
         if (_terminalBuilding.ParentId != null)
         {
-            Location parentLocation = await _locationService.FindByIdAsync(_terminalBuilding.ParentId.Value);
-            _terminalBuilding = parentLocation;
+            _terminalBuilding = await _locationService.FindByIdAsync(_terminalBuilding.ParentId.Value);
         }
     }
 
@@ -1203,7 +1200,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
         }
 
             var (printerName, reportFile, copies) = dialog.Result.Value;
-            decimal quantity = (decimal)SelectedProductionRunProduct.BOM.FreshEggQuantity;
+            decimal quantity = SelectedProductionRunProduct.BOM.FreshEggQuantity;
             if (SelectedProductionRunProduct.ProductPackaging != null)
             {
                 quantity *= SelectedProductionRunProduct.ProductPackaging.Quantity;
@@ -1648,8 +1645,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
                 }
                 if (currentProductionBatch == null)
                 {
-                    var productionBatch = await CreateNewProductionBatch(supplyToActivate);
-                    nextProductionBatch = productionBatch;
+                    nextProductionBatch = await CreateNewProductionBatch(supplyToActivate);
                 }
                 else if (currentProductionBatch.MustStartNewBatchFor(supplyToActivate))
                 {
@@ -1662,8 +1658,7 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
                         return;
                     }
 
-                    var productionBatch = await CreateNewProductionBatch(supplyToActivate);
-                    nextProductionBatch = productionBatch;
+                    nextProductionBatch = await CreateNewProductionBatch(supplyToActivate);
                 }
                 else
                 {
@@ -1712,30 +1707,30 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
                     throw new Exception("Not implemented");
                 }
 
-                List<ProductionRunSupplyModel> supplyBatchesToRemove = new();
+                List<ProductionRunSupplyModel> suppliesToRemove = new();
                 foreach (var current in currentSupplies)
                 {
                     if (current.EggProductionSystem?.Id != supplyToActivate.EggProductionSystem?.Id)
                     {
-                        supplyBatchesToRemove.Add(current);
+                        suppliesToRemove.Add(current);
                     }
                     else
                     {
-                        foreach (var laneToRemove in current.Tracks.Where(track => supplyToActivate.Tracks.Contains(track)).ToList())
+                        foreach (var trackToRemove in current.Tracks.Where(track => supplyToActivate.Tracks.Contains(track)).ToList())
                         {
-                            current.Tracks.Remove(laneToRemove);
+                            current.Tracks.Remove(trackToRemove);
                         }
 
                         if (current.Tracks.Count == 0)
                         {
-                            supplyBatchesToRemove.Add(current);
+                            suppliesToRemove.Add(current);
                         }
                     }
                 }
 
-                foreach (var supplyBatchToRemove in supplyBatchesToRemove)
+                foreach (var supplyToRemove in suppliesToRemove)
                 {
-                    ProductionRunModel.ProductionRunSupplies.Remove(supplyBatchToRemove);
+                    ProductionRunModel.ProductionRunSupplies.Remove(supplyToRemove);
                 }
 
                 supplyToActivate.ProductionRunSupplyStatus = _productionRunSupplyStatuses.First(s => s.Code == "active");
@@ -1975,8 +1970,8 @@ public partial class ProductionRunViewModel : ViewModelBase, ITextInputHandler
 
         var originLocation = lastMovement.Location;
         ProductionReturnReplenishmentDialog dialog = new(existingStockLevel, originLocation, existingStockLevel.Quantity);
-        var showDialog = dialog.ShowDialog();
-        if (showDialog == null || dialog.Result == null)
+        var dialogResult = dialog.ShowDialog();
+        if (dialogResult == null || dialog.Result == null)
         {
             return;
         }
