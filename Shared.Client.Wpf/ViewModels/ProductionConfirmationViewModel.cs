@@ -351,7 +351,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
         return true;
     }
 
-    private async Task PrivateIncrementProduction(bool isManual = false)
+    private async Task IncrementProductionCoreAsync(bool isManual = false)
     {
         if (SelectedItem == null) return;
         if (SelectedItem.ProductionRunProduct == null) return;
@@ -382,7 +382,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
     {
         try
         {
-            await PrivateIncrementProduction();
+            await IncrementProductionCoreAsync();
         }
         catch (Exception ex)
         {
@@ -397,7 +397,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
     {
         try
         {
-            await PrivateIncrementProduction(isManual);
+            await IncrementProductionCoreAsync(isManual);
             return true;
         }
         catch (Exception ex)
@@ -658,7 +658,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
             return;
         }
 
-        decimal quantity_per_CP = (decimal)productionRunProduct.BOM.FreshEggQuantity;
+        decimal quantity_per_CP = productionRunProduct.BOM.FreshEggQuantity;
 
         if (productionRunProduct.ProductPackaging != null)
         {
@@ -731,7 +731,7 @@ public partial class ProductionConfirmationViewModel : ViewModelBase
 
         var (printer, reportFile, numCopies) = dialog.Result.Value;
 
-        decimal quantity_per_CP = (decimal)productionRunProduct.BOM.FreshEggQuantity;
+        decimal quantity_per_CP = productionRunProduct.BOM.FreshEggQuantity;
 
         if (productionRunProduct.ProductPackaging != null)
         {

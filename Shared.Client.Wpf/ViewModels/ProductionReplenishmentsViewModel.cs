@@ -466,7 +466,6 @@ namespace Shared.Client.Wpf.ViewModels
                 return;
             }
 
-            _ = stockLevelDialog.Result.Value;
             Location selectedLocation = stockLevelDialog.Result.Value.Destination;
 
             Document stockMovementDocument = await _stockMovementHelperService.CreateMSDocumentAsync(_terminalSeries!, existingStockLevel, selectedLocation);
