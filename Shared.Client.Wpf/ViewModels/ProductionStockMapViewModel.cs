@@ -213,7 +213,7 @@ namespace Shared.Client.Wpf.ViewModels
             }
 
             // Group stock levels by product (should only be one per product so far)
-            List<(Product Product, List<(Lot Lot, decimal TotalQuantity)> Lots)> stockLevelsByProductAndLayDate = filteredStockLevels
+            List<(Product Product, List<(Lot Lot, decimal TotalQuantity)> Lots)> lotQuantitiesByProduct = filteredStockLevels
                 .Where(sl => sl.Lot != null && sl.Lot.LayDate != null)
                 .GroupBy(sl => sl.Product.Id)
                 .Select(productGroup =>
@@ -229,8 +229,8 @@ namespace Shared.Client.Wpf.ViewModels
                 })
                 .ToList();
 
-            SupplierFilter efvSupplierFilter = new() { HasLayingHouses = true };
-            List<Supplier> suppliers = await _supplierService.GetAllAsync(efvSupplierFilter, ["SupplierLayingHouses"]);
+            SupplierFilter supplierFilter = new() { HasLayingHouses = true };
+            List<Supplier> suppliers = await _supplierService.GetAllAsync(supplierFilter, ["SupplierLayingHouses"]);
             HashSet<string> externalEggProducerCodes = suppliers
                 .SelectMany(s => s.SupplierLayingHouses ?? [])
                 .Select(slh => slh.EggProducerCode)
@@ -238,9 +238,9 @@ namespace Shared.Client.Wpf.ViewModels
 
             List<ProductionStockMapItem> items = [];
 
-            foreach (var stockLevel in stockLevelsByProductAndLayDate)
+            foreach (var productLots in lotQuantitiesByProduct)
             {
-                foreach (var lotQuantity in stockLevel.Lots)
+                foreach (var lotQuantity in productLots.Lots)
                 {
                     Lot lot = lotQuantity.Lot;
                     LotType lotType = _lotTypes.First(lt => lt.Id == lot.LotTypeId);
@@ -254,9 +254,9 @@ namespace Shared.Client.Wpf.ViewModels
                         eggSourceTypeCode = EggProducerTypeCode.External;
 
                         DocumentType receiptDocumentType = _documentTypes.First(dt => dt.Code == "RM");
-                        string[] receiptDocumentUris = ["Supplier", "DocumentLines", "DocumentLines.DocumentLineAllocations"];
+                        string[] receiptDocumentIncludes = ["Supplier", "DocumentLines", "DocumentLines.DocumentLineAllocations"];
                         DocumentFilter receiptDocumentFilter = new() { DocumentTypeId = receiptDocumentType.Id };
-                        List<Document> receiptDocuments = (await _documentService.GetAllAsync(receiptDocumentFilter, receiptDocumentUris))
+                        List<Document> receiptDocuments = (await _documentService.GetAllAsync(receiptDocumentFilter, receiptDocumentIncludes))
                             .Where(d => (d.DocumentLines ?? []).SelectMany(dl => dl.DocumentLineAllocations ?? [])
                             .Any(dla => dla.ProductId == lot.ProductId && dla.LotId == lot.Id)).ToList();
 
@@ -271,9 +271,9 @@ namespace Shared.Client.Wpf.ViewModels
                         eggSourceTypeCode = EggProducerTypeCode.Internal;
 
                         DocumentType goodsReceiptDocumentType = _documentTypes.First(dt => dt.Code == "GR");
-                        string[] goodsReceiptDocumentUris = ["OriginLocation", "DocumentLines", "DocumentLines.DocumentLineAllocations"];
+                        string[] goodsReceiptDocumentIncludes = ["OriginLocation", "DocumentLines", "DocumentLines.DocumentLineAllocations"];
                         DocumentFilter goodsReceiptDocumentFilter = new() { DocumentTypeId = goodsReceiptDocumentType.Id };
-                        List<Document> goodsReceiptDocuments = (await _documentService.GetAllAsync(goodsReceiptDocumentFilter, goodsReceiptDocumentUris))
+                        List<Document> goodsReceiptDocuments = (await _documentService.GetAllAsync(goodsReceiptDocumentFilter, goodsReceiptDocumentIncludes))
                             .Where(d => (d.DocumentLines ?? []).SelectMany(dl => dl.DocumentLineAllocations ?? [])
                             .Any(dla => dla.ProductId == lot.ProductId && dla.LotId == lot.Id)).ToList();
 
@@ -289,11 +289,11 @@ namespace Shared.Client.Wpf.ViewModels
                         EggProducerTypeCode = eggSourceTypeCode,
                         Supplier = supplier,
                         Location = location,
-                        Product = stockLevel.Product,
+                        Product = productLots.Product,
                         Lot = lot,
                         Quantity = lotQuantity.TotalQuantity,
                         LayDate = lot.LayDate,
-                        UOM = stockLevel.Product.UOM
+                        UOM = productLots.Product.UOM
                     };
 
                     items.Add(item);
@@ -302,8 +302,7 @@ namespace Shared.Client.Wpf.ViewModels
                 }
             }
 
-            items = items.OrderBy(i => i.Product.Name).ThenBy(i => i.Lot.EggProducerCode).ThenBy(i => i.Lot.LayDate).ToList();
-            return items;
+            return items.OrderBy(i => i.Product.Name).ThenBy(i => i.Lot.EggProducerCode).ThenBy(i => i.Lot.LayDate).ToList();
         }
 
         private async Task RefreshItemsAsync()
