@@ -118,10 +118,10 @@ public partial class ProductionPlanMapViewModel : ObservableObject
 
     async Task<List<ProductionPlanItem>> GetItems()
     {
-        // 1. Fetch unsent customer orders for the selected date and system
+        // Fetch unsent customer orders for the selected date and system
         var docs = await DocumentUtil.GetUnsentCustomerOrders(_documentService, SelectedDate, SelectedEggProductionSystem);
 
-        // 2. Flatten lines with their parent doc info, then group
+        // Flatten lines with their parent doc info, then group
         var lineInfos = docs.SelectMany(d => (d.DocumentLines ?? []).Select(dl => new { Doc = d, Line = dl }));
 
         var grouped = lineInfos
@@ -143,7 +143,7 @@ public partial class ProductionPlanMapViewModel : ObservableObject
             .ThenBy(g => g.Uom?.Name ?? string.Empty)
             .ToList();
 
-        // 3. Get unique package product ids
+        // Get unique package product ids
         var productIds = docs
             .SelectMany(d => d.DocumentLines ?? [])
             .Where(dl => dl.Product != null &&
@@ -170,15 +170,14 @@ public partial class ProductionPlanMapViewModel : ObservableObject
 
         foreach (var g in grouped)
         {
-            // 5. Compute quantities
+            // Compute quantities
             decimal orderedQuantity = g.TotalQuantity;
             decimal quantityInStock = stocks.TryGetValue(g.Product.Id!.Value, out var stock) ? stock : 0;
 
-            decimal quantityToProduce = Math.Min(quantityInStock, orderedQuantity);
-            decimal quantityToBook = orderedQuantity - quantityToProduce;
+            decimal quantityFromStock = Math.Min(quantityInStock, orderedQuantity);
+            decimal quantityToProduce = orderedQuantity - quantityFromStock;
 
-            decimal newStock = quantityInStock - quantityToProduce;
-            stocks[g.Product.Id!.Value] = newStock;
+            stocks[g.Product.Id!.Value] = quantityInStock - quantityFromStock;
 
             var customerBreakdown = lineInfos
                 .Where(x =>
@@ -202,7 +201,7 @@ public partial class ProductionPlanMapViewModel : ObservableObject
                 Uom = g.Uom!,
                 OrderedQuantity = orderedQuantity,
                 QuantityInStock = quantityInStock,
-                QuantityToProduce = quantityToBook,
+                QuantityToProduce = quantityToProduce,
                 CustomerBreakdown = customerBreakdown
             };
 
