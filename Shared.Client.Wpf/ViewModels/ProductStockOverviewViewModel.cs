@@ -123,9 +123,7 @@ public partial class ProductStockOverviewViewModel : ObservableObject, IDisposab
 
     private async Task RefreshDataAsync()
     {
-        var taskA = RefreshEggProductionSystems();
-
-        await Task.WhenAll(taskA);
+        await Task.WhenAll(RefreshEggProductionSystems());
     }
 
     private async Task RefreshEggProductionSystems()
@@ -166,12 +164,12 @@ public partial class ProductStockOverviewViewModel : ObservableObject, IDisposab
                 ProductTypeIds = [rawEggProductType.Id!.Value]
             });
 
-        foreach (var filteredStockLevel in stockLevels)
+        foreach (var stockLevel in stockLevels)
         {
-            filteredStockLevel.Product.UOM = uoms.First(u => u.Id == filteredStockLevel.Product.UOMId);
+            stockLevel.Product.UOM = uoms.First(u => u.Id == stockLevel.Product.UOMId);
         }
 
-        var aggregatedStockLevels = stockLevels
+        return stockLevels
             .GroupBy(sl => new { ProductId = sl.Product.Id, LocationId = sl.Location.Id })
             .Select(g => new AggregatedStockLevel
             {
@@ -182,8 +180,6 @@ public partial class ProductStockOverviewViewModel : ObservableObject, IDisposab
                 Available = g.Sum(x => x.Available)
             })
             .ToList();
-
-        return aggregatedStockLevels;
     }
 
     private async Task RefreshItemsAsync()

@@ -66,7 +66,7 @@ public partial class ProductionPlanMapDetailViewModel : ObservableObject
             ProductId = _productId
         });
 
-        var grouped = stockLevels
+        return stockLevels
             .GroupBy(s => new { s.Product, s.ProductPackaging, s.Lot })
             .Select(g => new ProductionPlanDetailItem
             {
@@ -76,8 +76,6 @@ public partial class ProductionPlanMapDetailViewModel : ObservableObject
                 Quantity = g.Sum(x => x.Quantity)
             })
             .ToList();
-        
-        return grouped;
     }
     
     private async Task RefreshItemsAsync()
