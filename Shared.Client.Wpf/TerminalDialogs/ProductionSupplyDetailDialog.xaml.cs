@@ -91,15 +91,15 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
             _lotTypes = await _lotTypeService.GetAllAsync();
             _documentTypes = await _documentTypeService.GetAllAsync();
 
-            List<InfeedType> inf = InfeedType.List();
+            List<InfeedType> allInfeedTypes = InfeedType.List();
 
             if (_eggGrader.HasAccumulator)
             {
-                InfeedTypes = inf;
+                InfeedTypes = allInfeedTypes;
             }
             else
             {
-                InfeedTypes = inf.Where(x => x.Code == InfeedTypeCode.Loader).ToList();
+                InfeedTypes = allInfeedTypes.Where(x => x.Code == InfeedTypeCode.Loader).ToList();
             }
 
 
@@ -125,9 +125,9 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
             {
                 bool isSelected = false;
 
-                foreach (int zg in zoneGroup.Item.ZoneGroups)
+                foreach (int track in zoneGroup.Item.Tracks)
                 {
-                    if (ProductionRunSupplyModel.Tracks.Contains(zg))
+                    if (ProductionRunSupplyModel.Tracks.Contains(track))
                     {
                         isSelected = true;
                         break;
@@ -187,12 +187,12 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
         }
         else if (ProductionRunSupplyModel.InfeedType?.Code == InfeedTypeCode.Accumulator)
         {
-            IEnumerable<EggGraderLayingHouse> lh = (_eggGrader.LayingHouses ?? [])
+            IEnumerable<EggGraderLayingHouse> layingHouses = (_eggGrader.LayingHouses ?? [])
                 .Where(x => x.LocationId.HasValue);
 
-            List<Guid> locations = lh.Select(x => x.LocationId!.Value).ToList();
+            List<Guid> locationIds = layingHouses.Select(x => x.LocationId!.Value).ToList();
 
-            if (locations.Count <= 0)
+            if (locationIds.Count <= 0)
             {
                 List<Location> loc = await _locationService.GetAllAsync();
             }
@@ -200,7 +200,7 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
             EggProducerSearchDialog selectionDialog = new (
                 _eggProductionSystem?.Id, 
                 EggProducerTypeCode.AccumulatorDirect,
-                locations
+                locationIds
             );
 
             if (selectionDialog.ShowDialog() == true && selectionDialog.Result != null)
@@ -258,9 +258,9 @@ public partial class ProductionSupplyDetailDialog : TerminalDialog
 
             if (zg.IsSelected)
             {
-                foreach (int z in zg.Item.ZoneGroups)
+                foreach (int track in zg.Item.Tracks)
                 {
-                    selectedTracks.Add(z);
+                    selectedTracks.Add(track);
                 }
             }
         }

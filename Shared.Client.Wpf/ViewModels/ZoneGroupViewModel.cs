@@ -2,12 +2,12 @@ namespace Shared.Client.Wpf.ViewModels;
 
 public class ZoneGroupViewModel
 {
-    public ZoneGroupViewModel(List<int> zoneGroups)
+    public ZoneGroupViewModel(List<int> tracks)
     {
-        ZoneGroups = zoneGroups;
+        Tracks = tracks;
     }
 
-    public List<int> ZoneGroups { get; }
+    public List<int> Tracks { get; }
 
-    public override string ToString() => $"Pistas {string.Join(", ", ZoneGroups)}";
+    public override string ToString() => $"Pistas {string.Join(", ", Tracks)}";
 }
