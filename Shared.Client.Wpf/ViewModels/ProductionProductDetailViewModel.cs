@@ -189,11 +189,11 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
 
     [RelayCommand]
     protected void ProductSearch() {
-        List<Guid> exclude = _supplyChannels.Select(x => x.ProductionRunSupply.EggProductionSystem.Id!.Value).ToList();
+        List<Guid> eggProductionSystemIds = _supplyChannels.Select(x => x.ProductionRunSupply.EggProductionSystem.Id!.Value).ToList();
 
         ProductFilter filter = new() {
             ProductTypeIds = new List<Guid> { _packagedEggProductType.Id!.Value },
-            EggProductionSystemIds = exclude.Count > 0 ? exclude : null,
+            EggProductionSystemIds = eggProductionSystemIds.Count > 0 ? eggProductionSystemIds : null,
             HasBOM = true,
             HasProductPackaging = true
         };
@@ -236,7 +236,7 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
         return true;
     }
 
-    private void _Save(bool isStart = false) {
+    private void SaveCore(bool isStart = false) {
         List<int> selectedLanes = Lanes.Where(l => l.IsSelected).Select(l => l.LaneNum).ToList();
         ProductionRunProductModel.Lanes.Clear();
         foreach (int laneNum in selectedLanes)
@@ -249,7 +249,7 @@ public partial class ProductionProductDetailViewModel : ObservableObject {
     }
 
     [RelayCommand(CanExecute = nameof(CanSave))]
-    private void Save() => _Save();
+    private void Save() => SaveCore();
 
     private bool CanSave() {
         if (!ProductionRunProductModel.IsChanged && !LanesChanged) return false;
