@@ -1,4 +1,3 @@
-using BusyIndicator.Wpf.Interfaces;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
