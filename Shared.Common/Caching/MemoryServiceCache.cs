@@ -33,8 +33,8 @@ namespace Shared.Common.Caching
             try
             {
                 // 3) double check dopo aver preso il gate
-                if (_cache.TryGetValue(key, out obj) && obj is T cached2)
-                    return cached2;
+                if (_cache.TryGetValue(key, out obj) && obj is T cachedAfterWait)
+                    return cachedAfterWait;
 
                 // 4) esegue la query e memorizza
                 var val = await factory(ct).ConfigureAwait(false);
