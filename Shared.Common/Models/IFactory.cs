@@ -4,10 +4,11 @@ namespace Shared.Common.Models
     /// Interfaccia generica con un metodo statico astratto factory 'New'
     /// che restituisce un'istanza della classe derivata.
     /// </summary>
-    /// <typeparam name="TDerived">L'interfaccia generica.</typeparam>
-    public interface IFactory<TSelf , TDerived>
-        where TDerived : IFactory<TSelf, TDerived>
+    /// <typeparam name="TEntity">L'entità da cui si crea l'istanza.</typeparam>
+    /// <typeparam name="TModel">La classe derivata che implementa l'interfaccia.</typeparam>
+    public interface IFactory<TEntity , TModel>
+        where TModel : IFactory<TEntity, TModel>
     {
-        static abstract TDerived New(TSelf self);
+        static abstract TModel New(TEntity entity);
     }
 }

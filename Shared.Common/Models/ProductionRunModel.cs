@@ -440,8 +440,8 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
         if (this.EggGrader == null)
             return [];
 
-        var laneList = lanes.ToHashSet();
-        if (laneList.Count == 0)
+        var laneSet = lanes.ToHashSet();
+        if (laneSet.Count == 0)
             return [];
 
         var tracksSet = this.EggGrader.GetTracksForLanes(lanes);

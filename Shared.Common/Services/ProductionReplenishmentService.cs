@@ -39,9 +39,9 @@ public class ProductionReplenishmentService
             throw new ArgumentException("ProductionRunModel must have an EggGrader defined.");
         }
 
-        var zones = productionRunModel.EggGrader.TrackLaneMappings.Select(kvp => kvp.Key).ToList();
+        var tracks = productionRunModel.EggGrader.TrackLaneMappings.Select(kvp => kvp.Key).ToList();
 
-        if (!zones.Any())
+        if (!tracks.Any())
         {
             throw new Exception("EggGrader does not have any TrackGroupLaneMappings defined.");
         }
@@ -54,7 +54,7 @@ public class ProductionReplenishmentService
                 throw new ArgumentException("ProductionRunProduct with the specified ID not found in ProductionRunModel.");
             }
 
-            zones = productionRunModel.EggGrader.TrackLaneMappings
+            tracks = productionRunModel.EggGrader.TrackLaneMappings
               .Where(kvp => kvp.Value.Intersect(productionRunProduct.Lanes).Any())
               .Select(kvp => kvp.Key)
               .ToList();
@@ -76,7 +76,7 @@ public class ProductionReplenishmentService
 
         foreach (var productionRunSupply in productionRunModel.ProductionRunSupplies)
         {
-            if (productionRunSupply.Tracks.Intersect(zones).Any())
+            if (productionRunSupply.Tracks.Intersect(tracks).Any())
             {
                 if (productionRunSupply.InfeedTypeCode == InfeedTypeCode.Accumulator)
                 {
@@ -279,13 +279,13 @@ public class ProductionReplenishmentService
                         Quantity = 0,
                         Stock = stockLevels.Sum(sl => sl.Available)
                     };
-                    foreach (var lot in stockLevels)
+                    foreach (var stockLevel in stockLevels)
                     {
                         newRequest.Lines.Add(
                           new ProductionReplenishmentLineModel
                           {
                               Parent = newRequest,
-                              StockLevel = lot
+                              StockLevel = stockLevel
                           }
                         );
                     }

@@ -393,12 +393,12 @@ namespace Shared.Util
                 MinPromisedDeliveryDate = minPromisedDeliveryDate
             };
             var orders = await documentService.GetAllAsync(documentFilter, includes);
-            var orderFilter = new DocumentFilter()
+            var exportFilter = new DocumentFilter()
             {
                 DocumentTypeId = DocumentType.EXId,
                 DocumentStatusIds = [DocumentStatus.FinishedId],
             };
-            var exports = await documentService.GetAllAsync(orderFilter, includes);
+            var exports = await documentService.GetAllAsync(exportFilter, includes);
             var data = orders.SelectMany(x => x.DocumentLines.Select(y => new { document = x, line = y }))
                 .Where(x => x.line.Product?.ProductType?.Code == ProductType.PackagedEggCode && x.line.Product.EggProductionSystemId != null && (eggProductionSystem == null || x.line.Product.EggProductionSystemId == eggProductionSystem.Id))
                 .ToList();

@@ -46,12 +46,12 @@ public class ProductionRunSupplyValidator
             return ValidationResult.Fail($"Fornecimento: Lote de Produção vazio ou inválido");
         }
         
-        foreach (var productionRunPackagingDetail in productionRunSupply.ProductionRunSupplyBatches)
+        foreach (var productionRunSupplyBatch in productionRunSupply.ProductionRunSupplyBatches)
         {
-            var productionRunPackagingDetailValidationResult = _productionRunSupplyBatchValidator.Validate(productionRunPackagingDetail);
-            if (!productionRunPackagingDetailValidationResult.IsValid)
+            var productionRunSupplyBatchValidationResult = _productionRunSupplyBatchValidator.Validate(productionRunSupplyBatch);
+            if (!productionRunSupplyBatchValidationResult.IsValid)
             {
-                return productionRunPackagingDetailValidationResult;
+                return productionRunSupplyBatchValidationResult;
             }
         }
         
