@@ -288,7 +288,7 @@ public class ProductModel : BaseEntityModel<Product, ProductModel>, IFactory<Pro
             {
                 UOMId = value?.Id;
                 
-                if (oldUom != null && !ProductUoms.Any(pu => (object)pu.UOM == oldUom))
+                if (oldUom != null && !ProductUoms.Any(pu => pu.UOM == oldUom))
                 {
                     _availableUoms.Remove(oldUom);
                     _availablePurchaseUoms.Remove(oldUom);

@@ -235,7 +235,7 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
 
             foreach (var lane in item.Lanes)
             {
-                decimal quantity = (decimal)item.BOM.FreshEggQuantity;
+                decimal quantity = item.BOM.FreshEggQuantity;
                 if (item.ProductPackaging != null)
                     quantity *= item.ProductPackaging.Quantity;
 
@@ -527,7 +527,7 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
 
         var supplies = this.GetCurrentProductionRunSupplies();
 
-        var results = supplies
+        return supplies
             .OrderBy(s => s.SortOrder)
             .Select(s =>
             {
@@ -536,8 +536,6 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
                 return new SupplyChannel(s, tracks, lanes);
             })
             .ToList();
-
-        return results;
     }
     public override void Dispose(bool disposing)
     {

@@ -57,9 +57,7 @@ namespace Shared.Interfaces
                 ProductTypeIds = [ProductType.RawEggId]
             };
 
-            var eggProduct = (await GetAllAsync(filter, includes)).FirstOrDefault();
-
-            return eggProduct;
+            return (await GetAllAsync(filter, includes)).FirstOrDefault();
         }
 
         public async Task<List<Product>> GetRawEggProductsWithDefectAsync(
@@ -73,9 +71,7 @@ namespace Shared.Interfaces
                 ProductTypeIds = [ProductType.RawEggId]
             };
 
-            var eggProducts = await GetAllAsync(filter, includes);
-
-            return eggProducts;
+            return await GetAllAsync(filter, includes);
         }
     }
 }

@@ -48,8 +48,6 @@ public static class UOMConverter
         decimal quantityInBaseUnit = quantity / sourceFactor;
 
         // 2. Converter: de unidade de referência para unidade de destino
-        decimal quantityInTargetUnit = quantityInBaseUnit * targetFactor;
-
-        return quantityInTargetUnit;
+        return quantityInBaseUnit * targetFactor;
     }
 }
