@@ -465,7 +465,7 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
         if (product.Lanes.Count == 0)
             return null;
 
-        // 1. Todas as pistas usadas por este produto
+        // 1. Todas as saídas usadas por este produto
         var productLanes = product.Lanes.ToHashSet();
 
         // 2. Pistas relacionadas a essas lanes (ponte lane -> track)
