@@ -11,5 +11,5 @@ public interface IEggGraderProductionSystemMappingService {
     Task<List<EggGraderProductionSystemMapping>> GetUpdatedSinceAsync(DateTime dateTime, string[]? includes = null, bool includeDeleted = false);
     Task<EggGraderProductionSystemMapping> AddAsync(EggGraderProductionSystemMapping eggGraderProductionSystemMapping);
     Task<EggGraderProductionSystemMapping> UpdateAsync(EggGraderProductionSystemMapping eggGraderProductionSystemMapping);
-    Task<bool> DeleteAsync(EggGraderProductionSystemMapping eggGraeggGraderProductionSystemMappingder);
+    Task<bool> DeleteAsync(EggGraderProductionSystemMapping eggGraderProductionSystemMapping);
 }
