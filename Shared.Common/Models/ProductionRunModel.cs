@@ -235,7 +235,7 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
 
             foreach (var lane in item.Lanes)
             {
-                decimal quantity = (decimal)item.BOM.FreshEggQuantity;
+                decimal quantity = item.BOM.FreshEggQuantity;
                 if (item.ProductPackaging != null)
                     quantity *= item.ProductPackaging.Quantity;
 
@@ -440,8 +440,8 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
         if (this.EggGrader == null)
             return [];
 
-        var laneList = lanes.ToHashSet();
-        if (laneList.Count == 0)
+        var laneSet = lanes.ToHashSet();
+        if (laneSet.Count == 0)
             return [];
 
         var tracksSet = this.EggGrader.GetTracksForLanes(lanes);
@@ -465,7 +465,7 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
         if (product.Lanes.Count == 0)
             return null;
 
-        // 1. Todas as pistas usadas por este produto
+        // 1. Todas as saídas usadas por este produto
         var productLanes = product.Lanes.ToHashSet();
 
         // 2. Pistas relacionadas a essas lanes (ponte lane -> track)
@@ -527,7 +527,7 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
 
         var supplies = this.GetCurrentProductionRunSupplies();
 
-        var results = supplies
+        return supplies
             .OrderBy(s => s.SortOrder)
             .Select(s =>
             {
@@ -536,8 +536,6 @@ public class ProductionRunModel : BaseEntityModel<ProductionRun, ProductionRunMo
                 return new SupplyChannel(s, tracks, lanes);
             })
             .ToList();
-
-        return results;
     }
     public override void Dispose(bool disposing)
     {

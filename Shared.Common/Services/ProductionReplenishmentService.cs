@@ -39,9 +39,9 @@ public class ProductionReplenishmentService
             throw new ArgumentException("ProductionRunModel must have an EggGrader defined.");
         }
 
-        var zones = productionRunModel.EggGrader.TrackLaneMappings.Select(kvp => kvp.Key).ToList();
+        var tracks = productionRunModel.EggGrader.TrackLaneMappings.Select(kvp => kvp.Key).ToList();
 
-        if (!zones.Any())
+        if (!tracks.Any())
         {
             throw new Exception("EggGrader does not have any TrackGroupLaneMappings defined.");
         }
@@ -54,14 +54,14 @@ public class ProductionReplenishmentService
                 throw new ArgumentException("ProductionRunProduct with the specified ID not found in ProductionRunModel.");
             }
 
-            zones = productionRunModel.EggGrader.TrackLaneMappings
+            tracks = productionRunModel.EggGrader.TrackLaneMappings
               .Where(kvp => kvp.Value.Intersect(productionRunProduct.Lanes).Any())
               .Select(kvp => kvp.Key)
               .ToList();
         }
 
         var productTypes = await _productTypeService.GetAllAsync();
-        var rawEggProductType = productTypes.First(pt => pt.Code == "rawegg");
+        var rawEggProductType = productTypes.First(pt => pt.Code == ProductType.RawEggCode);
 
         var replenishments = new List<ProductionReplenishmentModel>();
         var stockLevelFilter = new InventoryFilter
@@ -76,7 +76,7 @@ public class ProductionReplenishmentService
 
         foreach (var productionRunSupply in productionRunModel.ProductionRunSupplies)
         {
-            if (productionRunSupply.Tracks.Intersect(zones).Any())
+            if (productionRunSupply.Tracks.Intersect(tracks).Any())
             {
                 if (productionRunSupply.InfeedTypeCode == InfeedTypeCode.Accumulator)
                 {
@@ -142,7 +142,7 @@ public class ProductionReplenishmentService
                 {
                     foreach (var bomLine in productionRunProduct.BOM.Lines)
                     {
-                        if (bomLine.Product.ProductType.Code != "packingmaterial")
+                        if (bomLine.Product.ProductType.Code != ProductType.PackingMaterialCode)
                         {
                             continue;
                         }
@@ -182,7 +182,7 @@ public class ProductionReplenishmentService
                 {
                     foreach (var packagingLine in productionRunProduct.ProductPackaging.ProductPackagingLines)
                     {
-                        if (packagingLine.Product.ProductType.Code != "packingmaterial")
+                        if (packagingLine.Product.ProductType.Code != ProductType.PackingMaterialCode)
                         {
                             continue;
                         }
@@ -223,7 +223,7 @@ public class ProductionReplenishmentService
                     {
                         foreach (var packagingLine in productionRunProduct.NextProductPackaging.ProductPackagingLines)
                         {
-                            if (packagingLine.Product.ProductType.Code != "packingmaterial")
+                            if (packagingLine.Product.ProductType.Code != ProductType.PackingMaterialCode)
                             {
                                 continue;
                             }
@@ -279,13 +279,13 @@ public class ProductionReplenishmentService
                         Quantity = 0,
                         Stock = stockLevels.Sum(sl => sl.Available)
                     };
-                    foreach (var lot in stockLevels)
+                    foreach (var stockLevel in stockLevels)
                     {
                         newRequest.Lines.Add(
                           new ProductionReplenishmentLineModel
                           {
                               Parent = newRequest,
-                              StockLevel = lot
+                              StockLevel = stockLevel
                           }
                         );
                     }
