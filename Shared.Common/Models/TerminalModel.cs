@@ -285,15 +285,15 @@ public partial class TerminalModel : BaseEntityModel<Terminal, TerminalModel>, I
 		}
 	}
 
-	public bool RequiresLocation => TerminalType?.Code == TerminalType.FixedCode || TerminalType?.Code == TerminalType.EggHouseCode;
+	public bool RequiresLocation => TerminalType?.Code == "fixed" || TerminalType?.Code == "eggHouse";
 
-	public bool SupportsTerminalTemplates => TerminalType?.Code == TerminalType.FixedCode || TerminalType?.Code == TerminalType.EggHouseCode;
+	public bool SupportsTerminalTemplates => TerminalType?.Code == "fixed" || TerminalType?.Code == "eggHouse";
 	
-	public bool RequiresSeries => TerminalType?.Code != TerminalType.PrintServerCode;
+	public bool RequiresSeries => TerminalType?.Code != "printServer";
 
-	public bool SupportsTouchInterface => TerminalType?.Code == TerminalType.FixedCode || TerminalType?.Code == TerminalType.EggHouseCode;
+	public bool SupportsTouchInterface => TerminalType?.Code == "fixed" || TerminalType?.Code == "eggHouse";
 
-	public bool IsHandheld => TerminalType?.Code == TerminalType.HandheldCode;
+	public bool IsHandheld => TerminalType?.Code == "handheld";
 
 	[ObservableProperty] public bool isConnected;
 }

@@ -61,7 +61,7 @@ public class ProductionReplenishmentService
         }
 
         var productTypes = await _productTypeService.GetAllAsync();
-        var rawEggProductType = productTypes.First(pt => pt.Code == ProductType.RawEggCode);
+        var rawEggProductType = productTypes.First(pt => pt.Code == "rawegg");
 
         var replenishments = new List<ProductionReplenishmentModel>();
         var stockLevelFilter = new InventoryFilter
@@ -142,7 +142,7 @@ public class ProductionReplenishmentService
                 {
                     foreach (var bomLine in productionRunProduct.BOM.Lines)
                     {
-                        if (bomLine.Product.ProductType.Code != ProductType.PackingMaterialCode)
+                        if (bomLine.Product.ProductType.Code != "packingmaterial")
                         {
                             continue;
                         }
@@ -182,7 +182,7 @@ public class ProductionReplenishmentService
                 {
                     foreach (var packagingLine in productionRunProduct.ProductPackaging.ProductPackagingLines)
                     {
-                        if (packagingLine.Product.ProductType.Code != ProductType.PackingMaterialCode)
+                        if (packagingLine.Product.ProductType.Code != "packingmaterial")
                         {
                             continue;
                         }
@@ -223,7 +223,7 @@ public class ProductionReplenishmentService
                     {
                         foreach (var packagingLine in productionRunProduct.NextProductPackaging.ProductPackagingLines)
                         {
-                            if (packagingLine.Product.ProductType.Code != ProductType.PackingMaterialCode)
+                            if (packagingLine.Product.ProductType.Code != "packingmaterial")
                             {
                                 continue;
                             }

@@ -400,7 +400,7 @@ namespace Shared.Util
             };
             var exports = await documentService.GetAllAsync(exportFilter, includes);
             var data = orders.SelectMany(x => x.DocumentLines.Select(y => new { document = x, line = y }))
-                .Where(x => x.line.Product?.ProductType?.Code == ProductType.PackagedEggCode && x.line.Product.EggProductionSystemId != null && (eggProductionSystem == null || x.line.Product.EggProductionSystemId == eggProductionSystem.Id))
+                .Where(x => x.line.Product?.ProductType?.Code == "packagedegg" && x.line.Product.EggProductionSystemId != null && (eggProductionSystem == null || x.line.Product.EggProductionSystemId == eggProductionSystem.Id))
                 .ToList();
             var lineIds = data.Select(x => x.line.Id).ToList();
 

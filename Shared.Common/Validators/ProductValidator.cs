@@ -49,7 +49,7 @@ public class ProductValidator
             return ValidationResult.Fail("Unidade de Venda predefinida inválida ou vazia");
         }
 
-        if (product.ProductType.Code == ProductType.RawEggCode)
+        if (product.ProductType.Code == "rawegg")
         {
             if (product.EggGrade == null)
             {
@@ -67,7 +67,7 @@ public class ProductValidator
             }
         }
         
-        if (product.ProductType.Code == ProductType.PackagedEggCode)
+        if (product.ProductType.Code == "packagedegg")
         {
             if (product.ProductEggSizeMappings == null || product.ProductEggSizeMappings.Count == 0)
             {
