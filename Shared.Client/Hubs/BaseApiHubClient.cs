@@ -87,11 +87,11 @@ public abstract class BaseApiHubClient : IApiHubClientAutoGen
 
     public virtual Task EggGrader_Deleted(EggGrader eggGrader) => EntityDeleted(eggGrader);
 
-    public virtual Task EggGraderProduct_Created(EggGraderProduct eggGrader) => EntityCreated(eggGrader);
+    public virtual Task EggGraderProduct_Created(EggGraderProduct eggGraderProduct) => EntityCreated(eggGraderProduct);
 
-    public virtual Task EggGraderProduct_Updated(EggGraderProduct eggGrader) => EntityUpdated(eggGrader);
+    public virtual Task EggGraderProduct_Updated(EggGraderProduct eggGraderProduct) => EntityUpdated(eggGraderProduct);
 
-    public virtual Task EggGraderProduct_Deleted(EggGraderProduct eggGrader) => EntityDeleted(eggGrader);
+    public virtual Task EggGraderProduct_Deleted(EggGraderProduct eggGraderProduct) => EntityDeleted(eggGraderProduct);
 
     public virtual Task EggSize_Created(EggSize eggSize) => EntityCreated(eggSize);
 
@@ -149,11 +149,11 @@ public abstract class BaseApiHubClient : IApiHubClientAutoGen
 
     public virtual Task Products_Changed(int createdCount, int updatedCount, int deletedCount) => EntitiesChanged<Product>(createdCount, updatedCount, deletedCount);
 
-    public virtual Task ProductHandlingUnitTypeMapping_Created(ProductHandlingUnitTypeMapping handlingUnitType) => EntityCreated(handlingUnitType);
+    public virtual Task ProductHandlingUnitTypeMapping_Created(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping) => EntityCreated(productHandlingUnitTypeMapping);
 
-    public virtual Task ProductHandlingUnitTypeMapping_Updated(ProductHandlingUnitTypeMapping handlingUnitType) => EntityUpdated(handlingUnitType);
+    public virtual Task ProductHandlingUnitTypeMapping_Updated(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping) => EntityUpdated(productHandlingUnitTypeMapping);
 
-    public virtual Task ProductHandlingUnitTypeMapping_Deleted(ProductHandlingUnitTypeMapping handlingUnitType) => EntityDeleted(handlingUnitType);
+    public virtual Task ProductHandlingUnitTypeMapping_Deleted(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping) => EntityDeleted(productHandlingUnitTypeMapping);
 
     public virtual Task ProductPackagingType_Created(ProductPackagingType productPackagingType) => EntityCreated(productPackagingType);
 

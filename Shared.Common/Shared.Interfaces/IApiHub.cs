@@ -228,9 +228,9 @@ namespace Shared.Interfaces
 
         Task<List<DocumentLine>> DocumentLine_GetByDocumentIdAsync(Guid documentId, string[]? includes = null);
 
-        Task<DocumentLine?> DocumentLine_AddAsync(DocumentLine document);
+        Task<DocumentLine?> DocumentLine_AddAsync(DocumentLine documentLine);
 
-        Task<DocumentLine?> DocumentLine_UpdateAsync(DocumentLine document);
+        Task<DocumentLine?> DocumentLine_UpdateAsync(DocumentLine documentLine);
 
         #endregion
 
@@ -268,7 +268,7 @@ namespace Shared.Interfaces
 
         #region Driver
 
-        Task<Driver?> Driver_FindByIdAsync(Guid seriesId, string[]? includes = null);
+        Task<Driver?> Driver_FindByIdAsync(Guid id, string[]? includes = null);
 
         Task<Driver?> Driver_FindByCodeAsync(string code, string[]? includes = null);
 
@@ -628,11 +628,11 @@ namespace Shared.Interfaces
 
         Task<PackSpec?> PackSpec_GetPreviousAsync(Guid currentId, List<OrderCriterion<PackSpec>>? orderCriteria = null, string[]? includes = null);
 
-        Task<PackSpec> PackSpec_AddAsync(PackSpec driver);
+        Task<PackSpec> PackSpec_AddAsync(PackSpec packSpec);
 
-        Task<PackSpec> PackSpec_UpdateAsync(PackSpec driver);
+        Task<PackSpec> PackSpec_UpdateAsync(PackSpec packSpec);
 
-        Task<bool> PackSpec_DeleteAsync(PackSpec driver);
+        Task<bool> PackSpec_DeleteAsync(PackSpec packSpec);
 
         #endregion
 
@@ -706,11 +706,11 @@ namespace Shared.Interfaces
 
         Task<PaginatedResult<ProductHandlingUnitTypeMapping>> ProductHandlingUnitTypeMapping_GetPaginatedAsync(int pageNumber, int pageSize, string? search = null, string[]? includes = null);
 
-        Task<ProductHandlingUnitTypeMapping> ProductHandlingUnitTypeMapping_AddAsync(ProductHandlingUnitTypeMapping handlingUnitType);
+        Task<ProductHandlingUnitTypeMapping> ProductHandlingUnitTypeMapping_AddAsync(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping);
 
-        Task<ProductHandlingUnitTypeMapping> ProductHandlingUnitTypeMapping_UpdateAsync(ProductHandlingUnitTypeMapping handlingUnitType);
+        Task<ProductHandlingUnitTypeMapping> ProductHandlingUnitTypeMapping_UpdateAsync(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping);
 
-        Task<bool> ProductHandlingUnitTypeMapping_DeleteAsync(ProductHandlingUnitTypeMapping handlingUnitType);
+        Task<bool> ProductHandlingUnitTypeMapping_DeleteAsync(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping);
         #endregion
 
         #region ProductEggSizeMapping
@@ -722,11 +722,11 @@ namespace Shared.Interfaces
 
         Task<List<ProductEggSizeMapping>?> ProductEggSizeMapping_GetByProductIdAsync(Guid id, string[]? includes = null);
 
-        Task<ProductEggSizeMapping> ProductEggSizeMapping_AddAsync(ProductEggSizeMapping ProductEggSizeMapping);
+        Task<ProductEggSizeMapping> ProductEggSizeMapping_AddAsync(ProductEggSizeMapping productEggSizeMapping);
 
-        Task<ProductEggSizeMapping> ProductEggSizeMapping_UpdateAsync(ProductEggSizeMapping ProductEggSizeMapping);
+        Task<ProductEggSizeMapping> ProductEggSizeMapping_UpdateAsync(ProductEggSizeMapping productEggSizeMapping);
 
-        Task<bool> ProductEggSizeMapping_DeleteAsync(ProductEggSizeMapping ProductEggSizeMapping);
+        Task<bool> ProductEggSizeMapping_DeleteAsync(ProductEggSizeMapping productEggSizeMapping);
 
         #endregion
 
@@ -958,11 +958,11 @@ namespace Shared.Interfaces
 
         Task<Terminal?> Terminal_GetPreviousAsync(Guid currentId, List<OrderCriterion<Terminal>>? orderCriteria = null, string[]? includes = null);
 
-        Task<Terminal> Terminal_AddAsync(Terminal supplier);
+        Task<Terminal> Terminal_AddAsync(Terminal terminal);
 
-        Task<Terminal> Terminal_UpdateAsync(Terminal supplier);
+        Task<Terminal> Terminal_UpdateAsync(Terminal terminal);
 
-        Task<bool> Terminal_DeleteAsync(Terminal supplier);
+        Task<bool> Terminal_DeleteAsync(Terminal terminal);
 
         Task<bool> Terminal_PrintPalletLabelsAsync(Guid terminalId, Guid documentId, string printer, string reportId, int numCopies, List<string>? handlingUnitIdentifiers = null);
 
@@ -1108,11 +1108,11 @@ namespace Shared.Interfaces
 
         Task<User?> User_GetPreviousAsync(Guid currentId, List<OrderCriterion<User>>? orderCriteria = null, string[]? includes = null);
 
-        Task<User> User_AddAsync(User customer);
+        Task<User> User_AddAsync(User user);
 
-        Task<User> User_UpdateAsync(User customer);
+        Task<User> User_UpdateAsync(User user);
 
-        Task<bool> User_DeleteAsync(User customer);
+        Task<bool> User_DeleteAsync(User user);
 
         #endregion
 

@@ -44,11 +44,11 @@ public interface IApiHubClientAutoGen {
 
 	Task EggGrader_Deleted(EggGrader eggGrader);
 
-	Task EggGraderProduct_Created(EggGraderProduct eggGrader);
+	Task EggGraderProduct_Created(EggGraderProduct eggGraderProduct);
 
-	Task EggGraderProduct_Updated(EggGraderProduct eggGrader);
+	Task EggGraderProduct_Updated(EggGraderProduct eggGraderProduct);
 
-	Task EggGraderProduct_Deleted(EggGraderProduct eggGrader);
+	Task EggGraderProduct_Deleted(EggGraderProduct eggGraderProduct);
 
 	Task EggSize_Created(EggSize eggSize);
 
@@ -106,11 +106,11 @@ public interface IApiHubClientAutoGen {
 
 	Task Products_Changed(int createdCount, int updatedCount, int deletedCount);
 
-	Task ProductHandlingUnitTypeMapping_Created(ProductHandlingUnitTypeMapping handlingUnitType);
+	Task ProductHandlingUnitTypeMapping_Created(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping);
 
-	Task ProductHandlingUnitTypeMapping_Updated(ProductHandlingUnitTypeMapping handlingUnitType);
+	Task ProductHandlingUnitTypeMapping_Updated(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping);
 
-	Task ProductHandlingUnitTypeMapping_Deleted(ProductHandlingUnitTypeMapping handlingUnitType);
+	Task ProductHandlingUnitTypeMapping_Deleted(ProductHandlingUnitTypeMapping productHandlingUnitTypeMapping);
 
 	Task ProductPackagingType_Created(ProductPackagingType productPackagingType);
 

@@ -6,7 +6,7 @@ using Shared.Common.ValueObjects;
 namespace Shared.Interfaces;
 
 public interface ICarrierService {
-	Task<Carrier?> FindByIdAsync(Guid seriesId, string[]? includes = null);
+	Task<Carrier?> FindByIdAsync(Guid id, string[]? includes = null);
 	Task<Carrier?> FindByCodeAsync(string code, string[]? includes = null);
 	Task<Carrier?> FindByVatNumberAsync(string vatNumber, string[]? includes = null);
 	Task<List<Carrier>> GetUpdatedSinceAsync(DateTime dateTime, string[]? includes = null, bool includeDeleted = false);
@@ -18,10 +18,10 @@ public interface ICarrierService {
 	Task<Carrier?> GetNextAsync(Guid currentId, List<OrderCriterion<Carrier>>? orderCriteria = null, string[]? includes = null);
 	Task<Carrier?> GetPreviousAsync(Guid currentId, List<OrderCriterion<Carrier>>? orderCriteria = null, string[]? includes = null);
 
-	Task<Carrier> AddAsync(Carrier customer);
-	Task<Carrier> UpdateAsync(Carrier customer);
+	Task<Carrier> AddAsync(Carrier carrier);
+	Task<Carrier> UpdateAsync(Carrier carrier);
 
-	Task<Carrier> SaveAsync(Carrier customer);
+	Task<Carrier> SaveAsync(Carrier carrier);
 	Task<SaveManyResult> SaveManyAsync(List<Carrier> customers);
-	Task<bool> DeleteAsync(Carrier customer);
+	Task<bool> DeleteAsync(Carrier carrier);
 }

@@ -6,7 +6,7 @@ using Shared.Common.ValueObjects;
 namespace Shared.Interfaces;
 
 public interface ICustomerService {
-	Task<Customer?> FindByIdAsync(Guid seriesId, string[]? includes = null);
+	Task<Customer?> FindByIdAsync(Guid id, string[]? includes = null);
 	Task<Customer?> FindByCodeAsync(string code, string[]? includes = null);
 	Task<Customer?> FindByVatNumberAsync(string vatNumber, string[]? includes = null);
 	Task<List<Customer>> GetUpdatedSinceAsync(DateTime dateTime, string[]? includes = null, bool includeDeleted = false);

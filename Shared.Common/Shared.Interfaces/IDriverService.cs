@@ -5,7 +5,7 @@ using Shared.Common.ValueObjects;
 namespace Shared.Interfaces;
 
 public interface IDriverService {
-		Task<Driver?> FindByIdAsync(Guid seriesId, string[]? includes = null);
+		Task<Driver?> FindByIdAsync(Guid id, string[]? includes = null);
 
 		Task<Driver?> FindByCodeAsync(string code, string[]? includes = null);
 

@@ -21,7 +21,7 @@ namespace Shared.Interfaces
             bool includeDeleted = false);
         Task<EggGrader> AddAsync(EggGrader eggGrader);
         Task<EggGrader> UpdateAsync(EggGrader eggGrader);
-        Task<EggGrader> SaveAsync(EggGrader customer);
+        Task<EggGrader> SaveAsync(EggGrader eggGrader);
         Task<bool> DeleteAsync(EggGrader eggGrader);
 
         public async Task<EggGrader?> FindEggGraderByIdOrCode(string idOrCode)

@@ -8,7 +8,7 @@ using Shared.Common.ValueObjects;
 
 namespace Shared.Interfaces;
 public interface IProductHandlingUnitTypeMappingService {
-    Task<ProductHandlingUnitTypeMapping> FindByIdAsync(Guid seriesId, string[]? includes = null);
+    Task<ProductHandlingUnitTypeMapping> FindByIdAsync(Guid id, string[]? includes = null);
     Task<List<ProductHandlingUnitTypeMapping>> GetAllAsync(ProductHandlingUnitTypeMappingFilter? filter = null, string[]? includes = null, bool includeDeleted = false);
     Task<List<ProductHandlingUnitTypeMapping>> GetUpdatedSinceAsync(DateTime dateTime, string[]? includes = null, bool includeDeleted = false);
     Task<PaginatedResult<ProductHandlingUnitTypeMapping>> GetPaginatedAsync(int pageNumber, int pageSize, string? search = null, string[]? includes = null);

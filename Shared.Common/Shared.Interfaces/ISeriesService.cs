@@ -17,6 +17,6 @@ public interface ISeriesService
     Task<Series> GetPreviousAsync(Guid currentId, List<OrderCriterion<Series>>? orderCriteria = null, string[]? includes = null);
     Task<Series> AddAsync(Series series);
     Task<Series> UpdateAsync(Series series);
-    Task<Series> SaveAsync(Series vehicle);
+    Task<Series> SaveAsync(Series series);
     Task<bool> DeleteAsync(Series series);
 }
