@@ -17,7 +17,6 @@ using Shared.Interfaces;
 using Shared.Ui.Interfaces;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
-using uom = Shared.Common.Entities.UOM;
 
 namespace Shared.Client.Wpf.ViewModels;
 
